@@ -1,0 +1,47 @@
+using System;
+using MailAttachmentDownloader.Properties;
+
+namespace MailAttachmentDownloader.BaseTools.Rules.Actions
+{
+    [Serializable]
+    public class RunCommandLineAction : RunScriptAction
+    {
+        private string m_commandToRun;
+        private string m_commandArgs;
+
+        /// <summary>
+        /// Shares its base with RunScriptAction but keeps its own command and arguments, separate
+        /// from Script and ScriptArgs.
+        /// </summary>
+        public RunCommandLineAction() : base(DownloadActionType.RUN_COMMAND_LINE)
+        {
+        }
+
+        public string Command
+        {
+            get { return m_commandToRun; }
+            set { m_commandToRun = value; }
+        }
+
+        public string CommandArgs
+        {
+            get { return m_commandArgs; }
+            set { m_commandArgs = value; }
+        }
+
+        public override string GetDisplayString()
+        {
+            return Language.RunCommandLineAction;
+        }
+
+        /// <summary>
+        /// Always returns true; the command is not run here.
+        /// </summary>
+        public override bool executeDownloadAction(Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState)
+        {
+            var ret = true;
+
+            return ret;
+        }
+    }
+}
