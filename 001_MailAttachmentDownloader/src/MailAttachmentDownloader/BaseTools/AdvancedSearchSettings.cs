@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using log4net;
-using MailAttachmentDownloader.MailAttachmentDownloaderApi;
+using MailAttachmentDownloaderApi;
 using MailAttachmentDownloader.BaseTools;
 using MailAttachmentDownloader.Database;
 using MailAttachmentDownloader.BaseTools.Rules;

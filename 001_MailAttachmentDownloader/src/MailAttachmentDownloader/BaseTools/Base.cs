@@ -8,7 +8,7 @@ using System.Xml;
 using log4net;
 using MailAttachmentDownloader.BaseTools.Rules;
 using MailAttachmentDownloader.Database;
-using MailAttachmentDownloader.MailAttachmentDownloaderApi;
+using MailAttachmentDownloaderApi;
 using MailAttachmentDownloader.ProcessMessages;
 using MailAttachmentDownloader.Properties;
 using MailAttachmentDownloader.Utils;

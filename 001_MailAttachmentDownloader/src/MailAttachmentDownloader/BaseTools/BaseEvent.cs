@@ -1,5 +1,5 @@
 using System;
-using MailAttachmentDownloader.MailAttachmentDownloaderApi;
+using MailAttachmentDownloaderApi;
 
 namespace MailAttachmentDownloader.BaseTools
 {

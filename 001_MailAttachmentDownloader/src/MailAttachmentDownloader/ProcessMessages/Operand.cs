@@ -6,6 +6,11 @@ namespace MailAttachmentDownloader.ProcessMessages
     public abstract class Operand : IOperand
     {
         /// <summary>
+        /// Name of an operand that holds an intermediate result.
+        /// </summary>
+        public const string InternalOperand = "InternalOperand";
+
+        /// <summary>
         /// Name of this variable.
         /// </summary>
         protected string m_szVarName = string.Empty;

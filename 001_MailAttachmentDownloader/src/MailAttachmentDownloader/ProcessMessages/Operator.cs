@@ -10,6 +10,8 @@ namespace MailAttachmentDownloader.ProcessMessages
         /// </summary>
         protected string m_szOperator = string.Empty;
 
+        protected const string InternalOperand = Operand.InternalOperand;
+
         /// <summary>
         /// Constructor.
         /// </summary>
@@ -43,6 +45,14 @@ namespace MailAttachmentDownloader.ProcessMessages
         {
             get { return m_szOperator; }
             set { m_szOperator = value; }
+        }
+
+        /// <summary>
+        /// The operator's symbol.
+        /// </summary>
+        public string OperatorType
+        {
+            get { return m_szOperator; }
         }
 
         /// <summary>
