@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using log4net;
 
 using MailAttachmentDownloader.ProcessMessages;
-using MailAttachmentDownloaderPluginAPI.Search;
 using OpenPop.Pop3;
 using MailAttachmentDownloader;
 using MailAttachmentDownloader.Utils;

@@ -12,10 +12,10 @@ using System.Web.Script.Serialization;
 using MailAttachmentDownloader.BaseTools;
 using MailAttachmentDownloader.BaseTools.Exceptions;
 using MailAttachmentDownloader.Analytics;
-using MailAttachmentDownloader.ProcessMailsDynamicRule;
 using MailAttachmentDownloader.ProcessMessages;
 using MailAttachmentDownloader.Utils;
 using OpenPop.Pop3;
+using MailAttachmentDownloaderApi;
 
 namespace OpenPOP
 {

@@ -12,7 +12,6 @@ using log4net;
 using MailAttachmentDownloader.BaseTools;
 using MailAttachmentDownloader.BaseTools.Exceptions;
 using MailAttachmentDownloader.ProcessMessages;
-using MailAttachmentDownloader.BaseTools.Message;
 using MailAttachmentDownloaderApi;
 using MailAttachmentDownloader.Analytics;
 

@@ -84,7 +84,7 @@ namespace MailAttachmentDownloader.Analytics
                 logger.Warn("Error sending analytics", eventException);
             }
         }
-        public static void SendToErrorTracker(this Exception exception,string eventType, Base session, BaseSearchSettings settings, TransientState tState, string ruleGroupCurrentAction)
+        public static void SendToErrorTracker(this Exception exception,string eventType, Base session, BaseSearchSettings settings, TransientState tState = null, string ruleGroupCurrentAction = null)
         {
             try
             {
@@ -233,7 +233,7 @@ namespace MailAttachmentDownloader.Analytics
             if (tState != null && tState.m_matchingRuleGroup != null)
             {
                 HashSet<string> recordTypeList = new HashSet<string>();
-                tState.m_matchingRuleGroup.CheckIfInlinePresent(tState.m_matchingRuleGroup.DownloadActionsList, recordTypeList);
+                tState.m_matchingRuleGroup.CollectUsedActionTypes(tState.m_matchingRuleGroup.DownloadActionsList, recordTypeList);
                 indexedCustomVars.stringData.customData1 = string.Join(";", recordTypeList);
             }
 

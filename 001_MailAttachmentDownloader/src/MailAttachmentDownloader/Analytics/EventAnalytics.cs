@@ -39,7 +39,7 @@ namespace MailAttachmentDownloader.Analytics
             data.apiKey = m_apiKey;
 
 
-            String jsonString = JsonUtils.Serialize<EventData>(data);
+            String jsonString = JsonUtils.Serialize(data);
             var requestBytes = System.Text.Encoding.UTF8.GetBytes(jsonString);
 
             WebRequest request = WebRequest.Create(m_host);

@@ -192,6 +192,16 @@ namespace MailAttachmentDownloader.BaseTools
             }
         }
 
+        /// <summary>
+        /// Start of every account's settings file name; LoadUsernames takes it as 9 characters.
+        /// </summary>
+        private const string m_settingsFile = "settings_";
+
+        public static string getFilenamePrefix()
+        {
+            return m_settingsFile;
+        }
+
         public static string GetFilename(string emailAddress)
         {
             return m_settingsFile + FileHelper.GetSaveableAccountName(emailAddress) + Resources.SearchSettings_GetFilename__settings__xml;

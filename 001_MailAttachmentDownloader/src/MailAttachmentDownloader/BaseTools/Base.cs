@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using MailAttachmentDownloader.BaseTools.Rules.Actions;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -47,6 +49,26 @@ namespace MailAttachmentDownloader.BaseTools
         private MailServerSettings m_mailServerSettingsForEncryption;
 
         protected static readonly ILog logger = LogManager.GetLogger(typeof(Base));
+
+        /// <summary>
+        /// The account this session is logged on to.
+        /// </summary>
+        public string Title
+        {
+            get { return m_mailServerSettings != null ? m_mailServerSettings.Username : null; }
+        }
+
+        /// <summary>
+        /// The actions of every rule group in this session's search settings.
+        /// </summary>
+        public IEnumerable<DownloadAction> Rules
+        {
+            get
+            {
+                return m_searchSettings == null ? Enumerable.Empty<DownloadAction>()
+                    : m_searchSettings.RuleGroups.SelectMany(group => group.DownloadActionsList);
+            }
+        }
 
         public delegate void DownloadDone(Base session, BaseState state, TransientState tState, String messageId, String partNum, String contentType, String name, String filename);
         public delegate void StatusUpdate(BaseEvent imapEvent);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using MailAttachmentDownloader.BaseTools.Folders;
+using MailAttachmentDownloader.BaseTools.Rules;
 using log4net;
 
 namespace MailAttachmentDownloader.BaseTools
@@ -27,7 +28,12 @@ namespace MailAttachmentDownloader.BaseTools
 		}
 
 		//Used to demarcate what folders are left to be polled while the search is running
+		public const string INBOX = "INBOX";
+
 		public Folder m_currentFolder;
+
+		//the enabled rule groups an attachment is matched against
+		public List<RuleGroup> m_baseSearchCompoundRule;
 
 		//Used to store all the folders retrieved from the server
 		public Folder m_folders = new Folder(string.Empty, string.Empty);

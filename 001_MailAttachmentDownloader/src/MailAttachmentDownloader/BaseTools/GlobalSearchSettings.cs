@@ -101,6 +101,12 @@ namespace MailAttachmentDownloader.BaseTools
         }
 
         private static int globalFileVersion = 1;
+
+        public static string GetFilename()
+        {
+            return "GlobalSearchSettings.dat";
+        }
+
         public static bool Save(GlobalSearchSettings settings, String fileName)
         {
             Stream stream = null;

@@ -261,6 +261,11 @@ namespace MailAttachmentDownloader.BaseTools
             return ExchangeServerVersion != null && ExchangeServerVersion.Contains("2010");
         }
 
+        public bool UsesOAuth()
+        {
+            return OAuthClientSpecs != null;
+        }
+
         internal bool IsExchangeType()
         {
             return MailServerType == MailServerType.EXCHANGE;

@@ -138,6 +138,10 @@ namespace MailAttachmentDownloader.BaseTools
 
         private List<string> m_savedFiles = new List<string>();
 
+        public SimplePart m_matchedPart = new SimplePart();
+
+        public MessageProcessingState MessageProcessingState = new MessageProcessingState();
+
         public List<string> m_failedActions=new List<string>();
 
         public Dictionary<string,object> m_replacedExtractions=new Dictionary<string, object>();

@@ -194,6 +194,58 @@ namespace MailAttachmentDownloader.ProcessMessages
             return (Logon(mailServerSettings, skipStatusUpdate, false));
         }
 
+        /// <summary>
+        /// Logs on with a new session of the settings' server type. After InvalidateCredentials
+        /// it returns false without trying, unless forced. A failed logon is reported (unless
+        /// skipStatusUpdate) and its exception rethrown.
+        /// </summary>
+        public bool Logon(MailServerSettings mailServerSettings, bool skipStatusUpdate, bool force)
+        {
+            lock (theLock)
+            {
+                if (!force && !AreCredentialsValid())
+                {
+                    logger.Warn("Credentials were invalidated, not logging on " + mailServerSettings.Username);
+                    return false;
+                }
+                try
+                {
+                    if (mIMapBase != null)
+                    {
+                        mIMapBase.LogOut();
+                    }
+                    mIMapBase = CreateSession(mailServerSettings.MailServerType);
+                    mIMapBase.Login(mailServerSettings, new Base.StatusUpdate(MailStatusUpdate) + mBaseSleepStatusUpdate);
+                    mLoggedOnEmailAccount = mailServerSettings.Username;
+                    ClearInvalidCredentials();
+                    return mIMapBase.isLoggedIn();
+                }
+                catch (Exception e)
+                {
+                    logger.Warn("Logon failed for " + mailServerSettings.Username, e);
+                    if (!skipStatusUpdate)
+                    {
+                        MailStatusUpdate(new BaseEvent(e is MailAttachmentDownloader.BaseTools.Exceptions.LogonLogoffException
+                            ? ProcessMailEventType.AUTHENTICATION_FAILED : ProcessMailEventType.LogonFail, e.Message));
+                    }
+                    throw;
+                }
+            }
+        }
+
+        private static Base CreateSession(MailServerType serverType)
+        {
+            switch (serverType)
+            {
+                case MailServerType.POP3:
+                    return new OpenPOP.Pop3();
+                case MailServerType.EXCHANGE:
+                    return new MailAttachmentDownloader.Exchange.Exchange();
+                default:
+                    return new Alredor.Utils.Imap.Imap();
+            }
+        }
+
 		private volatile string mLoggedOnEmailAccount;
 
         public void Logoff()

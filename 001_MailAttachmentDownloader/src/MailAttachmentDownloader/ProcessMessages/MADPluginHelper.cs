@@ -152,5 +152,18 @@ namespace MailAttachmentDownloader.ProcessMessages
             }
         }
 
+        /// <summary>
+        /// The first enabled rule group whose file types take the attachment; null if none does.
+        /// </summary>
+        public MailAttachmentDownloader.BaseTools.Rules.RuleGroup FindMatchingRule(System.Collections.Generic.List<MailAttachmentDownloader.BaseTools.Rules.RuleGroup> ruleGroups, string name, string contentType)
+        {
+            if (ruleGroups == null || name == null)
+            {
+                return null;
+            }
+            return ruleGroups.FirstOrDefault(group => !group.DisableRuleGroup
+                && (contentType == null || MailAttachmentDownloader.Utils.FileHelper.MatchFileTypeAndReturn(name, contentType, group.DownloadFileType, group.DownloadFileTypeOtherList) != null));
+        }
+
     }
 }

@@ -8,11 +8,8 @@ using System.Threading;
 
 using MailAttachmentDownloaderApi;
 using MailAttachmentDownloader.Analytics;
-using MailAttachmentDownloader.Analytics.Constants;
-using com.mailattachmentdownloader.plugin.api;
 using System.Collections;
 using MailAttachmentDownloader.BaseTools;
-using MailAttachmentDownloader.BaseTools.Data;
 using MailAttachmentDownloader.BaseTools.Rules;
 using MailAttachmentDownloader.BaseTools.Rules.Actions;
 using MailAttachmentDownloader.ProcessMessages;
@@ -165,7 +162,7 @@ namespace MailAttachmentDownloader.ProcessMessages
                     tState.m_failedActions.Add(action.GetDisplayString() + ": " + e.Message);
                     string rulesApplied = "Rule Group " + r.GroupName + " : " + string.Join(";", tState.m_failedActions) + @"
 ";
-                    foreach (String extractedFilename in tState.ValueGetSavedFilenameList())
+                    foreach (String extractedFilename in tState.getSavedFilesWithPath())
                     {
                         FileDownloadCompleteEvent evt = new FileDownloadCompleteEvent(
                             ProcessMailEventType.PROCESS_MAIL_SAVING_FILE, " Rule: " + rulesApplied, extractedFilename, tState);

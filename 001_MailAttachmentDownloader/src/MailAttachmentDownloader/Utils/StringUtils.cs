@@ -6,7 +6,9 @@ namespace MailAttachmentDownloader.Utils
 {
     public static class StringUtils
     {
-        public static string ArrayListToString(IList data, string separator = "\n")
+        public const string CRLF = "\r\n";
+
+        public static string ArrayListToString(this IList data, string separator = "\n")
         {
             if (data != null && data.Count == 1)
             {

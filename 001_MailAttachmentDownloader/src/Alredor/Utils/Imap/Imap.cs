@@ -567,7 +567,7 @@ namespace Alredor.Utils.Imap
                                             }
                                             else
                                             {
-                                                sLastFolderPath += Folder.DIRECTORY_SEPARATOR + sMyFolder;
+                                                sLastFolderPath += Folder.FOLDER_SEPARATOR + sMyFolder;
                                             }
 
                                             sTmpFolder = sTmpFolder.Substring(index + 1);
@@ -1124,7 +1124,7 @@ namespace Alredor.Utils.Imap
 
         public override BaseState SearchMessage(AdvancedSearchSettings settings, bool bExactMatch, System.Collections.ArrayList asSearchResult)
         {
-            return this.SearchMessage_InboxPart(new ImapBaseState(), "inbox", settings, bExactMatch, asSearchResult);
+            return this.SearchMessage_InboxPart(settings.m_baseState, m_sCurrentFolder, settings, bExactMatch, asSearchResult);
         }
 
         public override BaseState GetNewState()

@@ -377,18 +377,18 @@ namespace MailAttachmentDownloader.BaseTools.Extractions
                     switch (this.TransformCaseCharacters)
                     {
                         case TransformCaseCharacters.ALL_CHARACTERS:
-                            extraction = (this.TransformCaseType == TransformCaseType.UPPER) ? extraction.ToUpperInvariant() : extraction.ToLowerInvariant();
+                            extraction = (this.TransformCaseType == TransformCaseType.UPPER_CASE) ? extraction.ToUpperInvariant() : extraction.ToLowerInvariant();
                             break;
                         case TransformCaseCharacters.FIRST_CHARACTER:
                             if (extraction.Length >= 1)
                             {
-                                extraction = (this.TransformCaseType == TransformCaseType.UPPER) ?
+                                extraction = (this.TransformCaseType == TransformCaseType.UPPER_CASE) ?
                                      char.ToUpperInvariant(extraction[0]) + extraction.Substring(1) :
                                      char.ToLowerInvariant(extraction[0]) + extraction.Substring(1);
                             }
                             break;
                         case TransformCaseCharacters.FIRST_CHARACTER_OF_ALL_WORDS:
-                            if (this.TransformCaseType == TransformCaseType.UPPER)
+                            if (this.TransformCaseType == TransformCaseType.UPPER_CASE)
                             {
                                 extraction = System.Threading.Thread.CurrentThread.CurrentCulture.TextInfo.ToTitleCase(extraction);
                             }

@@ -4,8 +4,6 @@ using System.Linq;
 using MailAttachmentDownloader.BaseTools.Extractions;
 using log4net;
 using System.Text.RegularExpressions;
-using MailAttachmentDownloader.ConfigFiles;
-using MailAttachmentDownloader.BaseTools.Extractions.ExtractionApi;
 using MailAttachmentDownloader.Utils;
 using MailAttachmentDownloader.ProcessMessages;
 
@@ -72,9 +70,65 @@ namespace MailAttachmentDownloader.BaseTools.Rules
             return nnum;
         }
 
+        /// <summary>
+        /// An empty pattern matches. A header, folder or account with no value matches too, as
+        /// does a date that could not be read; groups match when any (OR) or all (AND) of their
+        /// rules do.
+        /// </summary>
         public bool Matches(BaseState state, TransientState tState, String name)
         {
+            switch (FilterType)
+            {
+                case RuleFilterType.GROUP_OR:
+                    return SubRules == null || SubRules.Count == 0 || SubRules.Any(rule => rule.Matches(state, tState, name));
+                case RuleFilterType.GROUP_AND:
+                    return SubRules == null || SubRules.All(rule => rule.Matches(state, tState, name));
+                case RuleFilterType.EMAIL_SIZE:
+                    return !(SupplementalData is EmailSizeSupplementalData) || ((EmailSizeSupplementalData)SupplementalData).Matches(tState.m_size);
+                case RuleFilterType.ATTACHMENT_COUNT_GREATER_THAN:
+                    return GetMatchingAttachmentCount(tState) > Convert.ToInt32(Regex);
+                case RuleFilterType.ATTACHMENT_COUNT_LESS_THAN:
+                    return GetMatchingAttachmentCount(tState) < Convert.ToInt32(Regex);
+            }
+
+            if (String.IsNullOrEmpty(Regex))
+            {
+                return true;
+            }
+
+            switch (FilterType)
+            {
+                case RuleFilterType.EMAIL_FROM:
+                    return matchValue(tState.m_from);
+                case RuleFilterType.EMAIL_TO:
+                    return matchValue(tState.m_to);
+                case RuleFilterType.EMAIL_CCBCC:
+                    return matchValue(tState.m_cc);
+                case RuleFilterType.EMAIL_SUBJECT:
+                    return matchValue(tState.m_subject);
+                case RuleFilterType.EMAIL_BODY:
+                    return matchValue(tState.m_body);
+                case RuleFilterType.EMAIL_BODY_PLAIN_TEXT:
+                    return matchValue(tState.GetEmailBody(true, false, false));
+                case RuleFilterType.EMAIL_FILENAME:
+                    return matchValue(name);
+                case RuleFilterType.MAILBOX_FOLDER:
+                case RuleFilterType.ACCOUNT_FOLDER:
+                    return matchValue(tState.m_mailboxFolder);
+                case RuleFilterType.ACCOUNT_EMAIL:
+                case RuleFilterType.ACCOUNT_MAILBOX:
+                    return matchValue(tState.m_accountEmail);
+                case RuleFilterType.EMAIL_DATE_FROM:
+                    return !tState.m_dateProcessedWithoutErrors || tState.m_dateTime >= DateTime.Parse(Regex, System.Globalization.CultureInfo.InvariantCulture);
+                case RuleFilterType.EMAIL_DATE_TO:
+                    return !tState.m_dateProcessedWithoutErrors || tState.m_dateTime <= DateTime.Parse(Regex, System.Globalization.CultureInfo.InvariantCulture);
+            }
             return false;
+        }
+
+        private bool matchValue(string value)
+        {
+            return String.IsNullOrEmpty(value) || checkMatch(value, Regex, FilterType.ToString());
         }
 
         private bool evalAttachmentByNameRule(String name, RuleFilterType t)

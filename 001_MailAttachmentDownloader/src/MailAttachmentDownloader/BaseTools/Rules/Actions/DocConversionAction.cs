@@ -17,6 +17,18 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
         [NonSerialized] private static object o_object = new object();
 
         /// <summary>
+        /// Marks the document libraries ready once per process. The ones used here (PDFsharp and
+        /// the converters the action starts) need no licence key, so none is loaded.
+        /// </summary>
+        public static void ActivateLicense()
+        {
+            lock (o_object)
+            {
+                m_licenseActivated = true;
+            }
+        }
+
+        /// <summary>
         /// These keys are wrapped in angle brackets, which keeps them from clashing with real file
         /// extensions in the same lists.
         /// </summary>

@@ -73,7 +73,7 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
             // it, with no exception passed.
             foreach (var downloadRule in session.Rules)
             {
-                downloadRule.process(session, saveFilename, name, messageid, partNum, baseState, tState);
+                downloadRule.executeDownloadAction(session, saveFilename, name, messageid, partNum, baseState, tState);
                 downloadRule.executeMessageProcessCompleteAction(session, baseState, tState, messageid, null);
             }
         }

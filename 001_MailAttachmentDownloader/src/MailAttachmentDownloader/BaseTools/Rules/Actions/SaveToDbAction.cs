@@ -4,10 +4,7 @@ using log4net;
 
 using MailAttachmentDownloader.BaseTools.Rules;
 using MailAttachmentDownloader.Utils;
-using MailAttachmentDownloader.ConfigFiles;
 using MailAttachmentDownloader.BaseTools.Extractions;
-using MailAttachmentDownloader.BaseTools.Actions;
-using MailAttachmentDownloader.BaseTools.Extractions.ExtractionApi;
 using MailAttachmentDownloader.BaseTools.Rules.Actions.Utils;
 using MailAttachmentDownloader.ProcessMessages;
 using MailAttachmentDownloader.Database;
@@ -71,7 +68,14 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
 
         public override bool executeDownloadAction(Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState)
         {
-            return final_code(session, filename, name, messageid, partNum, baseState, tState);
+            // With RunOnceForEveryEmail the statements run once the message is done instead.
+            if (RunOnceForEveryEmail)
+            {
+                return true;
+            }
+            var source = tState.m_dbConfig.dataSources[SourceName];
+            ExecuteSqlTemplates(source, FormattedSqlTemplates, TableName, filename, name, messageid, partNum, tState, false, baseState);
+            return true;
         }
         public override bool executeMessageProcessCompleteAction(Base session, BaseState state, TransientState tState, string messageId, Exception messageProcessingException)
         {

@@ -3,12 +3,9 @@ using log4net;
 
 using MailAttachmentDownloader.BaseTools.Rules;
 using MailAttachmentDownloader.Utils;
-using MailAttachmentDownloader.ConfigFiles;
 using MailAttachmentDownloader.BaseTools.Extractions;
-using MailAttachmentDownloader.BaseTools.Actions;
 
 using MailAttachmentDownloader.BaseTools.Rules.Actions.Utils;
-using MailAttachmentDownloader.BaseTools.Extractions.ExtractionApi;
 
 using MailAttachmentDownloader.ProcessMessages;
 

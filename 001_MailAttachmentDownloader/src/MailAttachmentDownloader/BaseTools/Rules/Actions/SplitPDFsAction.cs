@@ -1,11 +1,8 @@
 using System;
 using log4net;
 
-using MailAttachmentDownloader.BaseTools.Actions;
-using MailAttachmentDownloader.BaseTools.Extractions.ExtractionApi;
 using MailAttachmentDownloader.BaseTools.Rules.Actions.Utils;
 using MailAttachmentDownloader.BaseTools.Rules;
-using MailAttachmentDownloader.ConfigFiles;
 using MailAttachmentDownloader.Utils;
 
 using MailAttachmentDownloader.ProcessMessages;

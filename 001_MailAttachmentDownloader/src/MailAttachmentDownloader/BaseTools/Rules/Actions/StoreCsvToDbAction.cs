@@ -4,11 +4,9 @@ using log4net;
 
 using MailAttachmentDownloader.BaseTools.Rules;
 using MailAttachmentDownloader.Utils;
-using MailAttachmentDownloader.ConfigFiles;
 using MailAttachmentDownloader.BaseTools.Extractions;
 using System.Data.SQLite;
 
-using MailAttachmentDownloader.BaseTools.Actions;
 using MailAttachmentDownloader.BaseTools.Rules.Actions.Utils;
 using MailAttachmentDownloader.Database;
 

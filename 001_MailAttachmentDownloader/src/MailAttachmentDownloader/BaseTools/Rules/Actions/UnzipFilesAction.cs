@@ -4,11 +4,8 @@ using log4net;
 
 using MailAttachmentDownloader.BaseTools.Rules;
 using MailAttachmentDownloader.Utils;
-using MailAttachmentDownloader.ConfigFiles;
 using MailAttachmentDownloader.BaseTools.Extractions;
-using MailAttachmentDownloader.BaseTools.Actions;
 
-using MailAttachmentDownloader.BaseTools.Extractions.ExtractionApi;
 using MailAttachmentDownloader.BaseTools.Rules.Actions.Utils;
 
 using MailAttachmentDownloader.ProcessMessages;

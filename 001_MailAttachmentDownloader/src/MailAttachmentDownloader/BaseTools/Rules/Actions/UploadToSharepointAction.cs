@@ -4,9 +4,7 @@ using log4net;
 
 using MailAttachmentDownloader.BaseTools.Rules;
 using MailAttachmentDownloader.Utils;
-using MailAttachmentDownloader.ConfigFiles;
 using MailAttachmentDownloader.BaseTools.Extractions;
-using MailAttachmentDownloader.BaseTools.Actions;
 using Microsoft.SharePoint.Client;
 using System.Net;
 using MailAttachmentDownloader.ProcessMessages;

@@ -3,7 +3,6 @@ using System.Reflection;
 
 using log4net;
 using MailAttachmentDownloader.BaseTools.Rules;
-using MailAttachmentDownloader.ConfigFiles;
 using MailAttachmentDownloader.Utils;
 
 namespace MailAttachmentDownloader.BaseTools.Rules.Actions

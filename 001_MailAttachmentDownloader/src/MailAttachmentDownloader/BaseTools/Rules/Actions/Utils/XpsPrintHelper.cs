@@ -1,7 +1,5 @@
 using log4net;
 using MailAttachmentDownloader.Utils;
-using MailAttachmentDownloader.BaseTools.Actions;
-using MailAttachmentDownloader.BaseTools.Callbacks;
 
 namespace MailAttachmentDownloader.BaseTools.Rules.Actions.Utils
 {
