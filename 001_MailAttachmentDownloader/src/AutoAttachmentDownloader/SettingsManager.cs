@@ -53,7 +53,10 @@ namespace AutoAttachmentDownloader {
             // HACK: overriding path for debug
             if (OVERRIDE_CONFIG_DIR != null) {
                 //copy dir if destination directory does not exist or is empty
-                if (!Directory.Exists(OVERRIDE_CONFIG_DIR) || !Directory.EnumerateFileSystemEntries(OVERRIDE_CONFIG_DIR).Any()) {
+                if (!Directory.Exists(appPath)) {
+                    Directory.CreateDirectory(OVERRIDE_CONFIG_DIR);
+                }
+                else if (!Directory.Exists(OVERRIDE_CONFIG_DIR) || !Directory.EnumerateFileSystemEntries(OVERRIDE_CONFIG_DIR).Any()) {
                     try {
                         m_log.Info("Creating Override Directory =" + OVERRIDE_CONFIG_DIR);
                         FileHelper.DirectoryCopy(appPath, OVERRIDE_CONFIG_DIR, true);

@@ -2681,7 +2681,7 @@ namespace Alredor.Utils.Imap
                             int endofkey = s.IndexOf(": ");
                             if (endofkey != -1)
                             {
-                                endofkey = s.Substring(0, endofkey).IndexOf(":");
+                                endofkey = s.Substring(0, endofkey + 1).IndexOf(":");
                             }
                             else if (s.EndsWith(":"))
                             {
@@ -2820,8 +2820,8 @@ namespace Alredor.Utils.Imap
 
             for (int i = 0; i < asBodyStructParams.Count; i += 2)
             {
-                string buf = "        <" + asBodyStructParams[i].ToString() + ">" +
-                  asBodyStructParams[i + 1].ToString() + "\"";
+                string buf = "; " + asBodyStructParams[i].ToString() + "=" +
+                  asBodyStructParams[i + 1].ToString();
 
                 fileName = fileName + buf;
             }
@@ -2832,7 +2832,6 @@ namespace Alredor.Utils.Imap
 
         private bool ParseDisposition(ref string szBodyStruct, ref String parList)
         {
-            parList = "";
             szBodyStruct = szBodyStruct.Trim();
 
             if (this.ParseNil(ref szBodyStruct))
@@ -2841,7 +2840,8 @@ namespace Alredor.Utils.Imap
             if (!this.ParseLeftParenthesis(ref szBodyStruct, '('))
                 return false;
 
-            if (!this.ParseQuotedString(ref szBodyStruct, ref parList))
+            string disposition = "";
+            if (!this.ParseQuotedString(ref szBodyStruct, ref disposition))
             {
                 Log(LogTypeEnum.ERROR, "Unable to parse parameter list for CID type.");
                 return false;
@@ -2862,9 +2862,8 @@ namespace Alredor.Utils.Imap
                 if ((i + 1) > asParLst.Count)
                     break;
 
-                buf = "        <" + asParLst[i].ToString() +
-                      ">" + asParLst[i + 1].ToString()
-                      + "\"";
+                buf = "; " + asParLst[i].ToString() +
+                      "=" + asParLst[i + 1].ToString();
 
                 parList = parList + buf;
             }
