@@ -56,7 +56,7 @@ namespace OpenPop.Pop3
                 .ToDictionary(c => c, c => new List<string>());
         }
 
-        public int GetMessageCount() { return client.Count; }
+        public List<string> GetMessageUids() { return client.GetMessageUids().ToList(); }
 
         public int GetMessageSize(int messageNumber) { return client.GetMessageSize(messageNumber - 1); }
 

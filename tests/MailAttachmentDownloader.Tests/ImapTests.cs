@@ -35,11 +35,12 @@ namespace MailAttachmentDownloader.Tests
             Assert.Contains("INBOX", state.m_folders.GetFolders());
 
             var settings = new AdvancedSearchSettings { m_baseState = state };
+            settings.MailSearchHeaderSettings[4] = "Invoice 42";
             state.m_currentFolder = state.m_folders.GetChildFolder("INBOX");
             imap.SelectFolder("INBOX");
             var results = new ArrayList();
             imap.SearchMessage(settings, true, results);
-            Assert.NotEmpty(results);
+            Assert.Single(results);
 
             string saved = Path.Combine(server.Downloads, "imap-invoice.bin");
             imap.m_processPart = (s, t, id, part, type, name) => name == "invoice.bin" ? saved : null;

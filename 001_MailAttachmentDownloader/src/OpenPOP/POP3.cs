@@ -170,9 +170,26 @@ namespace OpenPOP
 			m_bIsLoggedIn = false;
 		}
 
+		/// <summary>
+		/// Lists the inbox: the folder's new list maps each UID to its message number, and the
+		/// numbers of messages whose UID the last completed run did not list are the results.
+		/// </summary>
 		public override BaseState SearchMessage(AdvancedSearchSettings settings, Boolean bExactMatch, ArrayList asSearchResult)
 		{
-			throw new NotSupportedException();
+			m_searchSettings = settings;
+			BaseState state = settings.m_baseState;
+			SortedList<string, long> newList = new SortedList<string, long>();
+			List<string> uids = client.GetMessageUids();
+			for (int i = 0; i < uids.Count; i++)
+			{
+				newList[uids[i]] = i + 1;
+				if (state.m_currentFolder.m_list == null || !state.m_currentFolder.m_list.ContainsKey(uids[i]))
+				{
+					asSearchResult.Add((i + 1).ToString());
+				}
+			}
+			state.m_currentFolder.SetNewList(newList);
+			return state;
 		}
 
 		/// <summary>
@@ -508,16 +525,16 @@ namespace OpenPOP
 					return;
 				}
 				emailToken = m_searchSettings.MailSearchHeaderSettings[1];
-				if (emailToken != null && message.Headers.To != null && !message.Headers.To.ToString().Contains(emailToken))
+				if (emailToken != null && message.Headers.To != null && !string.Join(",", message.Headers.To).Contains(emailToken))
 				{
 					return;
 				}
 				emailToken = m_searchSettings.MailSearchHeaderSettings[2];
-				if (emailToken !=  null && message.Headers.Cc != null && !message.Headers.Cc.ToString().Contains(emailToken))
+				if (emailToken !=  null && message.Headers.Cc != null && !string.Join(",", message.Headers.Cc).Contains(emailToken))
 				{
 					return;
 				}
-				if (emailToken != null && message.Headers.Bcc != null && !message.Headers.Bcc.ToString().Contains(emailToken))
+				if (emailToken != null && message.Headers.Bcc != null && !string.Join(",", message.Headers.Bcc).Contains(emailToken))
 				{
 					return;
 				}
