@@ -18,6 +18,7 @@ namespace MailAttachmentDownloader.Tests
         {
             Assert.Equal(true, Evaluate("true or false and false"));
             Assert.Equal(false, Evaluate("(true or false) and false"));
+            Assert.Equal(true, Evaluate("true and not false"));
         }
 
         [Fact]

@@ -571,12 +571,11 @@ namespace AutoAttachmentDownloader {
                     // contains dots keeps them. A name with no dot makes LastIndexOf return -1,
                     // Substring throws, and the catch below skips that file.
                     s = s.Substring(0, s.LastIndexOf('.'));
-                    // The slash tokens from FileHelper are turned back into "_forwardslash_" and
-                    // "_backslash_" text. The names returned here are what the Load and Save
-                    // methods pass to GetFilename, so this mapping has to stay in step with how
-                    // GetFilename encodes them.
-                    s = s.Replace(FileHelper.FW_SLASH, "_forwardslash_");
-                    s = s.Replace(FileHelper.BW_SLASH, "_backslash_");
+                    // The slash tokens from FileHelper are turned back into slashes. The names
+                    // returned here are what the Load and Save methods pass to GetFilename, so this
+                    // mapping has to stay in step with how GetFilename encodes them.
+                    s = s.Replace(FileHelper.FW_SLASH, "/");
+                    s = s.Replace(FileHelper.BW_SLASH, "\\");
                     settings.Add(s);
                     m_log.Debug("LoadUsernames Found account=" + s);
                 }

@@ -212,8 +212,8 @@ namespace MailAttachmentDownloader.BaseTools
         */
         public bool AreRuleGroupsEnabled()
         {
-            // [1.6] In earlier version rule groups were disabled by default and setting was saved as ruleGroupsEnabled. Since Sep 18th 2018 will disable this option.
-            return false; 
+            // [1.6] In earlier version rule groups were disabled by default and setting was saved as ruleGroupsEnabled. Since Sep 18th 2018 they are always enabled.
+            return true;
         }
 
     }

@@ -393,6 +393,8 @@ namespace MailAttachmentDownloader.BaseTools
 				folderPath + " namingConvention:" + filenameConvention);
 
 			String ret;
+			// The retries below start again from the folder given, not the one built here.
+			String originalFolderPath = folderPath;
 
 			bool areFromValid = tState != null && tState.m_from != null && tState.m_from.Length > 0 && tState.m_from != "SUBJECTVALUEBAD";
 			bool areDateValid = tState != null && tState.m_unprocessedDate != null && tState.m_unprocessedDate.Length > 0;
@@ -527,17 +529,15 @@ namespace MailAttachmentDownloader.BaseTools
 			{
 				logger.Warn("Directory length greater than 255 - probably a very long subject line, using default " + ret);
 				tState.m_subject = "SUBJECTVALUEBAD";
-				// folderPath may already include mailbox or From folders, so the retry nests them
-				// again under the current path.
 				return GetFullyQualifiedFilename(state, tState, name, messageid, partNum
-					, folderPath, filenameConvention);
+					, originalFolderPath, filenameConvention);
 			}
 			if (ret.Length >= 255 && areFromValid)
 			{
 				logger.Warn("Directory length greater than 255 - probably a very long from address, using default " + ret);
 				tState.m_from = "SUBJECTVALUEBAD";
 				return GetFullyQualifiedFilename(state, tState, name, messageid, partNum
-					, folderPath, filenameConvention);
+					, originalFolderPath, filenameConvention);
 			}
 			if (ret.Length >= 255 && tState != null)
 			{
@@ -546,7 +546,7 @@ namespace MailAttachmentDownloader.BaseTools
 				// Passing null tState ends the recursion at the short fallback path; the
 				// exclusions check after this is skipped.
 				return GetFullyQualifiedFilename(state, null, name, messageid, partNum
-					, folderPath, filenameConvention);
+					, originalFolderPath, filenameConvention);
 			}
 			if (AreExclusionsLoaded())
 			{

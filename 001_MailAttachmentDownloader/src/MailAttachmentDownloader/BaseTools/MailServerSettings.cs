@@ -40,10 +40,7 @@ namespace MailAttachmentDownloader.BaseTools
         /// </summary>
         public static KnownMailServer getMailServer(string email)
         {
-            if (email.Contains("yahoo") ||
-                email.Contains("hotmail") ||
-                email.Contains("aol") ||
-                email.Contains("hotmail") ||
+            if (email.Contains("hotmail") ||
                 email.Contains("live"))
             {
                 return KnownMailServer.HOTMAIL;

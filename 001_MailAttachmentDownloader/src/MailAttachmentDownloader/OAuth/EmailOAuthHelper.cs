@@ -105,7 +105,7 @@ namespace MailAttachmentDownloader.OAuth
             IAuthorizationState state = client.ProcessUserAuthorization(authCode);
 
             /* refresh the current state if the current AccessToken hasExpired */
-            DateTime now = DateTime.Now;
+            DateTime now = DateTime.UtcNow;
             now = now.Subtract(new TimeSpan(0, 20, 0));
 
             if (now > state.AccessTokenExpirationUtc)

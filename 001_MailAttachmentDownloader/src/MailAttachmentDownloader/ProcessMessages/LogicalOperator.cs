@@ -18,10 +18,10 @@ namespace MailAttachmentDownloader.ProcessMessages
             switch( m_szOperator.ToUpperInvariant() )
             {
                 case "AND":
-                    return lhs != null ? (lhs as ILogicalOperations).AND(rhs) : new BoolOperand(InternalOperand, !(bool)((Operand)rhs).Value);
+                    return lhs != null ? (lhs as ILogicalOperations).AND(rhs) : new BoolOperand(InternalOperand, (bool)((Operand)rhs).Value);
 
                 case "OR":
-                    return lhs != null ? (lhs as ILogicalOperations).OR( rhs ) : new BoolOperand(InternalOperand, !(bool)((Operand)rhs).Value);
+                    return lhs != null ? (lhs as ILogicalOperations).OR( rhs ) : new BoolOperand(InternalOperand, (bool)((Operand)rhs).Value);
 
                 case "NOT":
                     return lhs != null ? (lhs as ILogicalOperations).NOT(rhs) : new BoolOperand(InternalOperand, !(bool)((Operand)rhs).Value);

@@ -9,6 +9,8 @@ namespace MailAttachmentDownloader.ProcessMessages
 {
     public partial class ProcessMail
     {
+        private bool _licensedRun;
+
         /// <summary>
         /// One run: for each checked folder (the inbox when none is), log on, search, and let the
         /// workers process the results; then log off. An unlicensed run stops once no downloads
@@ -21,20 +23,33 @@ namespace MailAttachmentDownloader.ProcessMessages
                 _isRunning.Set();
                 s_downloadStats.ResetDownloadStats();
             }
+            _licensedRun = licensed;
+            _cancel.Reset();
+            foreach (ProcessMailWorker worker in _processMailWorker)
+            {
+                worker.CancelReset();
+            }
+
             bool completed = false;
             try
             {
                 MailStatusUpdate(new BaseEvent(ProcessMailEventType.STARTED_PROCESS, "Checking " + mailServerSettings.Username));
                 bool inboxOnly;
                 BaseTools.Folders.Folder folder = null;
-                while (!_cancel.IsSet() && (folder = GetFolder(folder, true, out inboxOnly)) != null)
+                bool loggedOn = Logon(true, mailServerSettings);
+                if (loggedOn)
+                {
+                    _processMailMain.CreateImapSessionIfNull(_settings).m_baseSearchCompoundRule = _settings.RuleGroups.Where(group => !group.DisableRuleGroup).ToList();
+                }
+                // Each worker logs out when its folder is done, so every further folder logs on again.
+                while (loggedOn && !_cancel.IsSet() && (folder = GetFolder(folder, true, out inboxOnly)) != null)
                 {
                     if (!licensed && m_remainingDownloads == 0)
                     {
                         MailStatusUpdate(new BaseEvent(ProcessMailEventType.WARNING, "No downloads remain for this unlicensed copy."));
                         break;
                     }
-                    if (!Logon(true, mailServerSettings))
+                    if (!_loggedOn.IsSet() && !Logon(true, mailServerSettings))
                     {
                         break;
                     }
@@ -55,6 +70,7 @@ namespace MailAttachmentDownloader.ProcessMessages
                     }
                     WaitHandle.WaitAll(contexts.Select(context => (WaitHandle)context.m_resetEvent).ToArray());
                     _processMailMain.Clear();
+                    _loggedOn.Reset();
                 }
                 completed = !_cancel.IsSet();
             }

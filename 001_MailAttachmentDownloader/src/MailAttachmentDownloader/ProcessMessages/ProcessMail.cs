@@ -153,15 +153,15 @@ namespace MailAttachmentDownloader.ProcessMessages
         private readonly object _syncLock = new object();
 
         /// <summary>
-        /// Logs the exception and returns the message unchanged, so callers can log and build event
-        /// text in one expression.
+        /// Logs the exception and returns the message followed by the messages of the exception
+        /// and its inner exceptions, so callers can log and build event text in one expression.
         /// </summary>
         public static string GetAllExceptions(string s, Exception e)
         {
             logger.Error(s, e);
-            if (e.InnerException != null)
+            for (Exception inner = e; inner != null; inner = inner.InnerException)
             {
-                logger.Error(s, e);
+                s = (s == null ? string.Empty : s + " ") + inner.Message;
             }
             return s;
         }
@@ -249,6 +249,9 @@ namespace MailAttachmentDownloader.ProcessMessages
             {
                 case ProcessMailEventType.DOWNLOAD_SUCCESS:
                     s_downloadStats.IncremenentSuccess();
+                    // An unlicensed run stops when its last remaining download is used.
+                    if (!_licensedRun && m_remainingDownloads > 0 && --m_remainingDownloads == 0)
+                        Cancel();
                     break;
                 case ProcessMailEventType.DOWNLOAD_FAILED:
                     // Failures that arrive after a cancel are not counted, so aborted transfers do

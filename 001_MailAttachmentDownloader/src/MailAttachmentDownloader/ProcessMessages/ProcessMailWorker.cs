@@ -193,6 +193,10 @@ namespace MailAttachmentDownloader.ProcessMessages
             }
 
             logger.Debug("Start: DownloadDone for filename " + filename + " and messageid " + messageid + ", transient state " + tState);
+            if (s_statsUpdater != null)
+            {
+                s_statsUpdater(new FileDownloadCompleteEvent(ProcessMailEventType.DOWNLOAD_SUCCESS, "Saved " + filename, filename, tState));
+            }
             try
             {
                 // run the rules
@@ -219,18 +223,30 @@ namespace MailAttachmentDownloader.ProcessMessages
         public string ProcessPart(BaseState state, TransientState tState, string messageid, string partNum, string contentType, string name)
         {
             SimplePart matchedPart = tState.m_matchedPart;
+            RuleGroup matchingRuleGroup = tState.m_matchingRuleGroup;
             if (matchedPart.m_messageid != messageid || matchedPart.m_partNum != partNum)
             {
                 // The message id and/or part number doesn't match, so check to see if this part matches the downloader
-                RuleGroup matchingRuleGroup = pluginHelper.FindMatchingRule(state.m_baseSearchCompoundRule, name, contentType);
-                if (matchingRuleGroup == null)
+                List<RuleGroup> candidates = state.m_baseSearchCompoundRule;
+                do
                 {
-                    logger.Debug("Unable to find matching rule for " + messageid + ":" + partNum + ", skipping");
-                    return null;
+                    matchingRuleGroup = pluginHelper.FindMatchingRule(candidates, name, contentType);
+                    if (matchingRuleGroup == null)
+                    {
+                        logger.Debug("Unable to find matching rule for " + messageid + ":" + partNum + ", skipping");
+                        return null;
+                    }
+                    candidates = candidates.Skip(candidates.IndexOf(matchingRuleGroup) + 1).ToList();
                 }
+                while (!matchingRuleGroup.MatchRule(m_settings, state, tState, messageid, partNum, contentType, name));
+
+                tState.m_matchingRuleGroup = matchingRuleGroup;
+                matchedPart.m_messageid = messageid;
+                matchedPart.m_partNum = partNum;
             }
 
-            return null;
+            string folder = string.IsNullOrEmpty(matchingRuleGroup.OutputFolder) ? m_settings.SaveAttachmentsInDirectory : matchingRuleGroup.OutputFolder;
+            return m_settings.GetFullyQualifiedFilename(state, tState, name, messageid, partNum, folder, matchingRuleGroup.OutputFilenameConvention);
         }
 
         private bool CheckCancel()

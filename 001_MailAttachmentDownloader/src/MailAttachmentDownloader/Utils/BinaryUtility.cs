@@ -93,6 +93,17 @@ namespace MailAttachmentDownloader.Utils
             int match = 0;
             foreach (var x in input)
             {
+                if (match != 0 && x != fromEnumerator.Current)
+                {
+                    // On a broken match, emit the held-back bytes unchanged; the current byte may
+                    // then start a new match.
+                    foreach (var b in from.Take(match))
+                        yield return b;
+                    match = 0;
+                    fromEnumerator.Reset();
+                    fromEnumerator.MoveNext();
+                }
+
                 if (x == fromEnumerator.Current)
                 {
                     match++;
@@ -106,17 +117,6 @@ namespace MailAttachmentDownloader.Utils
                     fromEnumerator.Reset();
                     fromEnumerator.MoveNext();
                     continue;
-                }
-
-                if (match != 0)
-                {
-                    // On a broken match, emit the held-back bytes unchanged before the current
-                    // byte.
-                    foreach (var b in from.Take(match))
-                        yield return b;
-                    match = 0;
-                    fromEnumerator.Reset();
-                    fromEnumerator.MoveNext();
                 }
                 yield return x;
             }

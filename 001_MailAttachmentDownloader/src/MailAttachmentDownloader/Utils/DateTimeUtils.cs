@@ -155,7 +155,7 @@ namespace MailAttachmentDownloader.Utils
 				try
 				{
 					// Any exception here only sends parsing on to the general fallbacks.
-					converted = ParseWithTimeZone(dateTime, match.Value);
+					converted = ParseWithTimeZone(dateTime, match.Groups["TZ"].Value);
 					failed = false;
 				}
 				catch (Exception e)

@@ -20,7 +20,7 @@ namespace MailAttachmentDownloader.Utils
         {
             account = account.Replace("/", FW_SLASH);
 
-            account = account.Replace("{DOWN-ARROW}", BW_SLASH);
+            account = account.Replace("\\", BW_SLASH);
 
             return MakeSaveable(account, true);
         }
@@ -223,12 +223,13 @@ namespace MailAttachmentDownloader.Utils
 
             name = MIME_EncodingUtil.DecodeMime(name);
 
-            var lowerCaseName = name.ToLowerInvariant();
-            var type = string.Empty;
+            string type = null;
 
             int fileTypeId = (int)fileTypeEnum;
 
             name = FileHelper.AddCommonExtensions(ref type, name, contentType);
+            type = type ?? string.Empty;
+            var lowerCaseName = name.ToLowerInvariant();
 
             log.Debug("Applied Content Type '" + name + "', the determined type is '" + type + "'");
 

@@ -265,7 +265,7 @@ namespace MailAttachmentDownloader.BaseTools.Extractions
                 switch (this.ExtractionStrategy)
                 {
                     case ExtractionStrategy.END_OF_LINE:
-                        int newlineIndex = FindString("\r\n", data, searchIndex);
+                        int newlineIndex = FindString("\n", data, searchIndex);
                         int carriageReturnIndex = FindString("\r", data, searchIndex);
 
                         if (newlineIndex == -1)

@@ -118,6 +118,7 @@ namespace MailAttachmentDownloader.BaseTools.Folders
             ExpungeAll(true);
             lastProcessed = this;
             BuildLinks();
+            lastProcessed.m_nextLinkedFolder = null;
         }
 
         public void BuildLinks()

@@ -136,7 +136,7 @@ namespace MailAttachmentDownloader.BaseTools.MimeTools
                     var isQuotedCharset = false;
 
 
-                    Match matchResult = Regex.Match(mimeStr, @"=\?[\w-\*.]+\?\w\?.*?\?=");
+                    Match matchResult = Regex.Match(mimeStr, @"=\?(?<charset>[\w-\*.]+)\?(?<encoding>\w)\?(?<encoded_string>.*?)\?=");
 
                     if (!matchResult.Success && quotedMatcher.Success)
                     {

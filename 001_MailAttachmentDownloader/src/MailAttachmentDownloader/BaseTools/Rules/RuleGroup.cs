@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using MailAttachmentDownloader.BaseTools.Extractions;
 using MailAttachmentDownloader.BaseTools.Rules.Actions;
@@ -276,13 +277,12 @@ namespace MailAttachmentDownloader.BaseTools.Rules
         }
 
         /// <summary>
-        /// Returns false only when allMatched is false. The rules list and states are not examined,
-        /// so any rules list with allMatched true yields true.
+        /// True when allMatched is and every rule of the list matches; an empty list matches.
         /// </summary>
         public static bool MatchRules(List<EMailRule> rules, BaseState state, TransientState tState, string name, bool allMatched)
         {
             if (!allMatched) return false;
-            return true;
+            return rules == null || rules.All(rule => rule.Matches(state, tState, name));
         }
 
         // Check to see if this group is using any extractions that require the mail message
@@ -290,15 +290,15 @@ namespace MailAttachmentDownloader.BaseTools.Rules
         {
             bool requiresMailmessage = false;
             
-            // Each SAVE_TO_DB action overwrites the flag, so only the last such top-level action
-            // decides it. Nested sub-actions are not checked.
+            // Any top-level SAVE_TO_DB action that uses the body sets the flag. Nested sub-actions
+            // are not checked.
             if (DownloadActionsList != null && DownloadActionsList.Count > 0)
             {
                 foreach (DownloadAction action in DownloadActionsList)
                 {
                     if (action.getDownloadActionType()== DownloadActionType.SAVE_TO_DB)
                     {
-                        requiresMailmessage = ((SaveToDbAction) action).HasEmailBody();
+                        requiresMailmessage |= ((SaveToDbAction) action).HasEmailBody();
                     }
                 }
             }
