@@ -4,6 +4,10 @@ using System.IO;
 using System.Threading;
 using AutoAttachmentDownloader;
 using MailAttachmentDownloader.BaseTools;
+using MailAttachmentDownloader.BaseTools.Rules;
+using MailAttachmentDownloader.BaseTools.Rules.Actions;
+using MailAttachmentDownloader.ProcessMessages;
+using MailAttachmentDownloaderApi;
 using Xunit;
 
 namespace MailAttachmentDownloader.Tests
@@ -16,6 +20,8 @@ namespace MailAttachmentDownloader.Tests
     {
         public const ushort ImapPort = 14143;
         public const ushort Pop3Port = 11110;
+        public const int SmtpPort = 10025;
+        public const int HttpPort = 18080;
         public const string User = "test";
         public const string Password = "secret";
 
@@ -23,7 +29,12 @@ namespace MailAttachmentDownloader.Tests
         private string Config { get { return Path.Combine(Folder, "dovecot.conf"); } }
         public string Maildir { get { return Path.Combine(Folder, "home", User, "Maildir"); } }
         public string Downloads { get { return Path.Combine(Folder, "downloads"); } }
-
+        /// <summary>Maildir the SMTP sink delivers to.</summary>
+        public string SentMail { get { return Path.Combine(Folder, "sent"); } }
+        /// <summary>Folder the HTTP server serves.</summary>
+        public string WebRoot { get { return Path.Combine(Folder, "web"); } }
+        private readonly Process smtp;
+        private readonly Process http;
         public MailServer()
         {
             foreach (var sub in new[] { "new", "cur", "tmp" })
@@ -40,6 +51,10 @@ namespace MailAttachmentDownloader.Tests
                 "service pop3-login {", "  inet_listener pop3 {", "    port = " + Pop3Port, "  }", "  inet_listener pop3s {", "    port = 0", "  }", "}", ""));
             Run("chown", "-R 65534:65534 " + Path.Combine(Folder, "home"));
             Run("dovecot", "-c " + Config);
+            Directory.CreateDirectory(WebRoot);
+            smtp = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-m aiosmtpd -n -l 127.0.0.1:" + SmtpPort + " -c aiosmtpd.handlers.Mailbox " + SentMail) { UseShellExecute = false });
+            http = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-m http.server " + HttpPort + " --bind 127.0.0.1 --directory " + WebRoot) { UseShellExecute = false, RedirectStandardError = true });
+            Thread.Sleep(1000);
             SettingsManager.OVERRIDE_CONFIG_DIR = Path.Combine(Folder, "settings");
             Directory.CreateDirectory(SettingsManager.OVERRIDE_CONFIG_DIR);
         }
@@ -57,7 +72,44 @@ namespace MailAttachmentDownloader.Tests
         public MailServerSettings Settings(MailServerType type, string password = Password)
         {
             return new MailServerSettings("127.0.0.1", type == MailServerType.POP3 ? Pop3Port : ImapPort, User, Base.StringToSecureString(password),
-                false, type, KnownMailServer.OTHER, false, null, "Tests", null, null, false, null, false, null, 0, false, null, false);
+                false, type, KnownMailServer.OTHER, false, null, "Tests", null, null, false, null, true, "127.0.0.1", SmtpPort, false, null, false);
+        }
+
+        /// <summary>
+        /// Delivers a message with the attachment and runs the IMAP account once with one rule
+        /// group: the subject, saving into a folder of its own, then the actions. Returns the
+        /// folder.
+        /// </summary>
+        public string RunRule(string subject, string attachmentName, byte[] attachment, params DownloadAction[] actions)
+        {
+            string key = subject.Replace(' ', '-');
+            Deliver(key + ".eml", Message(subject, attachmentName, attachment));
+            string folder = Path.Combine(Downloads, key);
+            var mail = new ProcessMail();
+            var group = new RuleGroup { GroupName = subject, OutputFolder = folder };
+            group.RegexRulesList.Add(new EMailRule(RuleFilterType.EMAIL_SUBJECT, subject));
+            group.DownloadActionsList.AddRange(actions);
+            mail.GetNewSettings().RuleGroups.Add(group);
+            Run(mail, Settings(MailServerType.IMAP));
+            return folder;
+        }
+
+        /// <summary>
+        /// One run of the account as the program starts it, waited for until it reports its end.
+        /// </summary>
+        public static void Run(ProcessMail mail, MailServerSettings account)
+        {
+            var finished = new ManualResetEvent(false);
+            mail.StatusUpdateInstance = e =>
+            {
+                if (e.EventType == ProcessMailEventType.BATCH_COMPLETE || e.EventType == ProcessMailEventType.STOPPED_PROCESS)
+                    finished.Set();
+            };
+            mail.SetMailServerSettings(account);
+            Assert.True(mail.StartDownloadingAttachments(false, false));
+            Assert.True(finished.WaitOne(TimeSpan.FromSeconds(60)), "the run did not end");
+            // Worker events reach every ProcessMail built; one that is done stops listening.
+            mail.StatusUpdateInstance = null;
         }
 
         public static string Message(string subject, string attachmentName, byte[] attachment)
@@ -67,6 +119,14 @@ namespace MailAttachmentDownloader.Tests
                 "--XX\nContent-Type: text/plain\n\nSee attached.\n--XX\nContent-Type: application/octet-stream; name=\"" + attachmentName +
                 "\"\nContent-Disposition: attachment; filename=\"" + attachmentName + "\"\nContent-Transfer-Encoding: base64\n\n" +
                 Convert.ToBase64String(attachment, Base64FormattingOptions.InsertLineBreaks) + "\n--XX--\n";
+        }
+
+        /// <summary>
+        /// Gives a folder made under the Maildir to the mail user.
+        /// </summary>
+        public void Own(string path)
+        {
+            Run("chown", "-R 65534:65534 " + path);
         }
 
         private static void Run(string program, string arguments)
@@ -81,6 +141,8 @@ namespace MailAttachmentDownloader.Tests
 
         public void Dispose()
         {
+            smtp.Kill();
+            http.Kill();
             Run("dovecot", "-c " + Config + " stop");
             Thread.Sleep(200);
             try { Directory.Delete(Folder, true); } catch (IOException) { }

@@ -22,24 +22,6 @@ namespace MailAttachmentDownloader.Tests
             this.server = server;
         }
 
-        /// <summary>
-        /// One run of the account as the program starts it, waited for until it reports its end.
-        /// </summary>
-        private static void Run(ProcessMail mail, MailServerSettings account)
-        {
-            var finished = new ManualResetEvent(false);
-            mail.StatusUpdateInstance = e =>
-            {
-                if (e.EventType == ProcessMailEventType.BATCH_COMPLETE || e.EventType == ProcessMailEventType.STOPPED_PROCESS)
-                    finished.Set();
-            };
-            mail.SetMailServerSettings(account);
-            Assert.True(mail.StartDownloadingAttachments(false, false));
-            Assert.True(finished.WaitOne(TimeSpan.FromSeconds(60)), "the run did not end");
-            // Worker events reach every ProcessMail built; one that is done stops listening.
-            mail.StatusUpdateInstance = null;
-        }
-
         [Theory]
         [InlineData(MailServerType.IMAP)]
         [InlineData(MailServerType.POP3)]
@@ -53,7 +35,7 @@ namespace MailAttachmentDownloader.Tests
             var group = new RuleGroup { GroupName = "Invoices", OutputFolder = folder };
             group.RegexRulesList.Add(new EMailRule(RuleFilterType.EMAIL_SUBJECT, type + " pipeline invoice"));
             mail.GetNewSettings().RuleGroups.Add(group);
-            Run(mail, server.Settings(type));
+            MailServer.Run(mail, server.Settings(type));
             string saved = Assert.Single(Directory.GetFiles(folder));
             Assert.Equal(attachment, File.ReadAllBytes(saved));
             Assert.Equal(1, ProcessMail.s_downloadStats.GetSuccessDownloadStats());
@@ -69,7 +51,7 @@ namespace MailAttachmentDownloader.Tests
                 Assert.Equal("Success", command.ExecuteScalar());
             }
 
-            Run(mail, server.Settings(type));
+            MailServer.Run(mail, server.Settings(type));
             Assert.Single(Directory.GetFiles(folder));
             Assert.Equal(0, ProcessMail.s_downloadStats.GetSuccessDownloadStats());
         }
@@ -84,7 +66,7 @@ namespace MailAttachmentDownloader.Tests
             group.RegexRulesList.Add(new EMailRule(RuleFilterType.EMAIL_SUBJECT, "Trial invoice"));
             mail.GetNewSettings().RuleGroups.Add(group);
 
-            Run(mail, server.Settings(MailServerType.IMAP));
+            MailServer.Run(mail, server.Settings(MailServerType.IMAP));
 
             Assert.False(Directory.Exists(folder) && Directory.GetFiles(folder).Any());
         }

@@ -269,6 +269,15 @@ namespace MailAttachmentDownloader.BaseTools
         }
 
         public bool IsAutoCreated { get; set; }
+        [NonSerialized]
+        private MailAttachmentDownloader.Smtp.SmtpFactory smtpFactory;
+
+        public MailAttachmentDownloader.Smtp.SmtpFactory SmtpFactory
+        {
+            get { return smtpFactory; }
+            set { smtpFactory = value; }
+        }
+
         public string SmtpHost {
             get; set;
 

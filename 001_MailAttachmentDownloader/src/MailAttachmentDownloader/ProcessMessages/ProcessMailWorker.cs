@@ -327,6 +327,7 @@ namespace MailAttachmentDownloader.ProcessMessages
                 try
                 {
                     isContinue = action.executeDownloadAction(session, filename, name, messageid, partNum, state, tState);
+                    tState.AddAppliedAction(action);
                     if (!isContinue)
                     {
                         return;

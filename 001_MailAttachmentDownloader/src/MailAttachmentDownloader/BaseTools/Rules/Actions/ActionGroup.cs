@@ -5,7 +5,7 @@ using System;
 namespace MailAttachmentDownloader.BaseTools.Rules.Actions
 {
 	/// <summary>
-	/// Groups child actions under one entry; it adds nothing beyond its display name.
+	/// Groups child actions under one entry and runs them on each file.
 	/// </summary>
 	[Serializable]
 	public class ActionGroup : DownloadAction
@@ -19,6 +19,17 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
 		public override string GetDisplayString()
 		{
 			return Language.ActionGroup;
+		}
+
+		public override bool CanHaveChildren()
+		{
+			return true;
+		}
+
+		public override bool executeDownloadAction(Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState)
+		{
+			RunSubActions(session, filename, name, messageid, partNum, baseState, tState);
+			return true;
 		}
 	}
 }

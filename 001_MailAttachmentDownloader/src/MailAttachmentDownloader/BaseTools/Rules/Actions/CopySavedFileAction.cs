@@ -1,5 +1,7 @@
 using log4net;
 using System;
+using System.IO;
+using MailAttachmentDownloader.Utils;
 using MailAttachmentDownloader.Properties;
 
 namespace MailAttachmentDownloader.BaseTools.Rules.Actions
@@ -37,11 +39,23 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
         }
 
         /// <summary>
-        /// Adds nothing and returns the base result, which is true.
+        /// Copies (or moves) the saved file into CopyPath, named by FileFormat when one is set.
         /// </summary>
         public override bool executeDownloadAction(Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState)
         {
-            return base.executeDownloadAction(session, filename, name, messageid, partNum, baseState, tState);
+            string targetName = string.IsNullOrEmpty(FileFormat) ? Path.GetFileName(filename)
+                : FileHelper.MakeSaveable(TemplateHelper.ReplaceTemplate(FileFormat, Path.GetFileName(filename), name, messageid, partNum, tState, false, baseState), true);
+            string target = Path.Combine(CopyPath, targetName);
+            Directory.CreateDirectory(CopyPath);
+            if (DeleteSourceAfterCopy)
+            {
+                File.Move(filename, target);
+            }
+            else
+            {
+                File.Copy(filename, target, true);
+            }
+            return true;
         }
     }
 }

@@ -23,10 +23,14 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
       }
 
       /// <summary>
-      /// Returns true at message completion without doing any work.
+      /// Deletes the message once it is processed; an error action deletes a failed one too.
       /// </summary>
       public override bool executeMessageProcessCompleteAction(Base session, BaseState state, TransientState tState, string messageId, Exception messageProcessingException)
         {
+            if (messageProcessingException == null || IsErrorAction)
+            {
+                session.MoveMesage(session, state, tState, messageId, null, true, null);
+            }
             return true;
         }
 

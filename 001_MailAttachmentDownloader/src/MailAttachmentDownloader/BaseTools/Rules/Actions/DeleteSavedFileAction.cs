@@ -1,5 +1,6 @@
 using log4net;
 using System;
+using System.IO;
 using MailAttachmentDownloader.Properties;
 
 namespace MailAttachmentDownloader.BaseTools.Rules.Actions
@@ -23,11 +24,12 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
         }
 
         /// <summary>
-        /// Returns the base result, true, for each file.
+        /// Deletes the saved file, so the actions before it can use it and those after cannot.
         /// </summary>
         public override bool executeDownloadAction(Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState)
         {
-            return base.executeDownloadAction(session, filename, name, messageid, partNum, baseState, tState);
+            File.Delete(filename);
+            return true;
         }
 
         /// <summary>

@@ -81,10 +81,11 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
         public void RunSubActions(Base session, string saveFilename, string name, string messageid, string partNum, BaseState baseState, TransientState tState)
         {
             // The results of child actions are ignored, so one returning false does not stop the
-            // rest.
+            // rest. Each child's message-complete step runs when the message is done.
             foreach (var itemDownloadAction in SubActions)
             {
                 itemDownloadAction.executeDownloadAction(session, saveFilename, name, messageid, partNum, baseState, tState);
+                tState.AddAppliedAction(itemDownloadAction);
             }
         }
 

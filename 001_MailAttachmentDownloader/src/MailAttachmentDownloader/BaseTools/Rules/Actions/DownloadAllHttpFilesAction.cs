@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using log4net;
 using MailAttachmentDownloader.Properties;
 
@@ -35,6 +36,29 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
         public override bool CanHaveChildren()
         {
             return true;
+        }
+
+        /// <summary>
+        /// Downloads every web address in the saved file that holds an entry of IncludeList (when
+        /// set) and none of ExcludeList; both are comma-separated.
+        /// </summary>
+        public override bool executeDownloadAction(Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState)
+        {
+            string[] include = Split(IncludeList);
+            string[] exclude = Split(ExcludeList);
+            foreach (string address in FindAddresses(filename))
+            {
+                if ((include.Length == 0 || include.Any(address.Contains)) && !exclude.Any(address.Contains))
+                {
+                    DownloadFile(new Uri(address), session, filename, name, messageid, partNum, baseState, tState);
+                }
+            }
+            return true;
+        }
+
+        private static string[] Split(string list)
+        {
+            return (list ?? string.Empty).Split(',').Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
         }
     }
 }

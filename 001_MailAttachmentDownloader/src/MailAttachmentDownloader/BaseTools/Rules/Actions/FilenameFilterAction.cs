@@ -18,14 +18,15 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
             return true;
         }
 
+        /// <summary>
+        /// Runs the child actions on the files whose attachment name the filter matches.
+        /// </summary>
         public override bool executeDownloadAction(Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState)
         {
-            return true;
-        }
-
-
-        public override bool executeMessageProcessCompleteAction(Base session, BaseState bState, TransientState tState, string messageId, Exception messageProcessingException)
-        {
+            if (EMailRule.checkMatch(name ?? System.IO.Path.GetFileName(filename), FilenameFilter, GetDisplayString()))
+            {
+                RunSubActions(session, filename, name, messageid, partNum, baseState, tState);
+            }
             return true;
         }
 

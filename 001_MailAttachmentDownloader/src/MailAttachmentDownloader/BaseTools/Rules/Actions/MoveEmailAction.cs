@@ -55,11 +55,16 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
 		}
 
 		/// <summary>
-		/// Returns true at message completion without moving anything.
+		/// Moves (or copies) the message to Folder once it is processed; an error action moves a
+		/// failed one too.
 		/// </summary>
 		public override bool executeMessageProcessCompleteAction(Base session, BaseState state, TransientState tState,
 																 string messageid, Exception messageProcessingException)
 		{
+			if (messageProcessingException == null || IsErrorAction)
+			{
+				session.MoveMesage(session, state, tState, messageid, Folder, !LeaveACopyOfTheOriginalEmail, FolderId);
+			}
 			return true;
 		}
 

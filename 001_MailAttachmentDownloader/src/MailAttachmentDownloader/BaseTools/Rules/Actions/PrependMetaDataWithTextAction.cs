@@ -55,11 +55,24 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
         }
 
         /// <summary>
-        /// Returns true without writing anything.
+        /// Writes the filled IndexFormat at the start of the saved file; {Separator} becomes a line
+        /// break when SeparateByNewLine is set.
         /// </summary>
         public override bool executeDownloadAction(Base session, String filename, String name, String messageid,
                                                    String partNum, BaseState baseState, TransientState tState)
         {
+            if (!string.IsNullOrEmpty(IndexFormat))
+            {
+                string text = MailAttachmentDownloader.Utils.TemplateHelper.ReplaceTemplate(IndexFormat, System.IO.Path.GetFileName(filename), name, messageid, partNum, tState, CsvEncoding, baseState)
+                    .Replace("{Separator}", SeparateByNewLine ? Environment.NewLine : string.Empty);
+                byte[] content = System.IO.File.ReadAllBytes(filename);
+                using (var file = System.IO.File.Create(filename))
+                {
+                    byte[] prefix = System.Text.Encoding.UTF8.GetBytes(text);
+                    file.Write(prefix, 0, prefix.Length);
+                    file.Write(content, 0, content.Length);
+                }
+            }
             return true;
         }
     }

@@ -35,13 +35,12 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
         }
 
         /// <summary>
-        /// Always returns true; the command is not run here.
+        /// Runs the command with its arguments filled from the message and file.
         /// </summary>
         public override bool executeDownloadAction(Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState)
         {
-            var ret = true;
-
-            return ret;
+            RunProcess(Command, CommandArgs, filename, name, messageid, partNum, baseState, tState);
+            return true;
         }
     }
 }

@@ -44,12 +44,22 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
         }
 
         /// <summary>
-        /// Adds nothing and returns the base result, which is true.
+        /// Written beside the saved file: its name plus this extension.
+        /// </summary>
+        public const string METADATA_EXTENSION = ".metadata.txt";
+
+        /// <summary>
+        /// Writes the filled IndexFormat beside the saved file.
         /// </summary>
         public override bool executeDownloadAction(Base session, string filename, string name, string messageid,
                                                    string partNum, BaseState baseState, TransientState tState)
         {
-            return base.executeDownloadAction(session, filename, name, messageid, partNum, baseState, tState);
+            if (!string.IsNullOrEmpty(IndexFormat))
+            {
+                string indexString = MailAttachmentDownloader.Utils.TemplateHelper.ReplaceTemplate(IndexFormat, System.IO.Path.GetFileName(filename), name, messageid, partNum, tState, CsvEncoding, baseState);
+                System.IO.File.WriteAllText(filename + METADATA_EXTENSION, indexString);
+            }
+            return true;
         }
     }
 }

@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Linq;
+using MailAttachmentDownloader.Smtp;
 using log4net;
 
 using MailAttachmentDownloader.BaseTools.Rules;
@@ -79,8 +82,44 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
             return IncludeAttachment == SendMailAttachmentType.NONE_BUT_ONCE_PER_EMAIL || IncludeAttachment == SendMailAttachmentType.ALL_SAVED_FILES_BUT_ONCE_PER_EMAIL;
         }
 
+        /// <summary>
+        /// Sends the filled message through the SMTP settings of Account (the session's own account
+        /// when no factory has been set up), with the files IncludeAttachment names.
+        /// </summary>
         private void ExecuteSendMailAction(Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState)
         {
+            MailServerSettings current = session.MailServerSettings;
+            SmtpFactory factory = current != null ? current.SmtpFactory : null;
+            if (factory == null)
+            {
+                factory = new SmtpFactory();
+                if (current != null)
+                {
+                    factory.MailServerSettings[current.Username] = current;
+                }
+            }
+            ISmtp smtp = factory.GetSmtpClient(Account, session.m_statsUpdater, true);
+            if (smtp == null)
+            {
+                throw new Exception("No mail can be sent from account " + Account);
+            }
+
+            string[] files;
+            switch (IncludeAttachment)
+            {
+                case SendMailAttachmentType.FROM_PARENT_ACTION:
+                    files = filename == null ? new string[0] : new[] { filename };
+                    break;
+                case SendMailAttachmentType.ALL_SAVED_FILES_UNTIL_NOW:
+                case SendMailAttachmentType.ALL_SAVED_FILES_BUT_ONCE_PER_EMAIL:
+                    files = tState.getSavedFilesWithPath().Where(File.Exists).ToArray();
+                    break;
+                default:
+                    files = new string[0];
+                    break;
+            }
+            Func<string, string> fill = text => TemplateHelper.ReplaceTemplate(text, filename == null ? null : Path.GetFileName(filename), name, messageid, partNum, tState, false, baseState);
+            smtp.SendMail(fill(From ?? Account), fill(To), fill(Cc), fill(Bcc), fill(Subject), fill(Body), false, Important, files, false);
         }
 
         public override string GetDisplayString()

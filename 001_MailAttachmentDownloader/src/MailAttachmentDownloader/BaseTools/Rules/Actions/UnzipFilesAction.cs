@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Ionic.Zip;
 using System.Reflection;
 using log4net;
 
@@ -73,10 +77,60 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
             return true;
         }
 
+        /// <summary>
+        /// Extracts the files of the saved zip that the filter takes beside it, then runs the
+        /// child actions (and, if set, all rules) on each.
+        /// </summary>
         public override bool executeDownloadAction(Base session, String filename, String name, String messageid, String partNum, BaseState baseState, TransientState tState)
         {
-            // Always reports failure.
-            return false;
+            string folder = Path.GetDirectoryName(filename);
+            var extracted = new List<string>();
+            using (ZipFile zip = ZipFile.Read(filename))
+            {
+                foreach (ZipEntry entry in zip)
+                {
+                    if (entry.IsDirectory || !IsWanted(entry.FileName))
+                    {
+                        continue;
+                    }
+                    string target = Path.Combine(folder, PreserveDirStructure ? entry.FileName : Path.GetFileName(entry.FileName));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    using (var output = File.Create(target))
+                    {
+                        entry.Extract(output);
+                    }
+                    extracted.Add(target);
+                }
+            }
+            if (ShouldDeleteZipFile)
+            {
+                File.Delete(filename);
+            }
+            foreach (string file in extracted)
+            {
+                tState.AddSavedFile(file, session.GetLocalDB());
+                RunSubActions(session, file, Path.GetFileName(file), messageid, partNum, baseState, tState);
+                if (RunAllRules)
+                {
+                    base.RunAllRules(session, file, Path.GetFileName(file), messageid, partNum, baseState, tState);
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// With no filter every file is wanted; a filter entry is a name pattern such as *.pdf.
+        /// </summary>
+        private bool IsWanted(string entryName)
+        {
+            if (FilesFilter == null || FilesFilter.All(string.IsNullOrWhiteSpace))
+            {
+                return true;
+            }
+            string fileName = Path.GetFileName(entryName);
+            return FilesFilter.Where(f => !string.IsNullOrWhiteSpace(f)).Any(f =>
+                System.Text.RegularExpressions.Regex.IsMatch(fileName, "^" + System.Text.RegularExpressions.Regex.Escape(f.Trim()).Replace(@"\*", ".*").Replace(@"\?", ".") + "$",
+                    System.Text.RegularExpressions.RegexOptions.IgnoreCase));
         }
     }
 }

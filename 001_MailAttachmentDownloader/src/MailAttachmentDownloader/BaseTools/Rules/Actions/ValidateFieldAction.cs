@@ -25,10 +25,23 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
         public String ValidateFieldName { get; set; }
         public String ValidateFieldMatches { get; set; }
 
+        /// <summary>
+        /// Runs the child actions when the extracted field meets the criteria.
+        /// </summary>
         public override bool executeDownloadAction(Base session, string filename, string name, string messageid, string partNum,
             BaseState baseState, TransientState tState)
         {
-            return base.executeDownloadAction(session, filename, name, messageid, partNum, baseState, tState);
+            object field;
+            string value = tState.m_replacedExtractions != null && ValidateFieldName != null && tState.m_replacedExtractions.TryGetValue(ValidateFieldName, out field) && field != null
+                ? field.ToString() : string.Empty;
+            bool valid = Criteria == ValidateFieldCriteria.EMPTY ? value.Length == 0
+                : Criteria == ValidateFieldCriteria.NOT_EMPTY ? value.Length > 0
+                : EMailRule.checkMatch(value, ValidateFieldMatches, GetDisplayString());
+            if (valid)
+            {
+                RunSubActions(session, filename, name, messageid, partNum, baseState, tState);
+            }
+            return true;
         }
 
         public override string GetDisplayString()
