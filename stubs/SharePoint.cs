@@ -25,11 +25,53 @@ namespace Microsoft.SharePoint.Client
         public ServerException(string message) : base(message) { }
     }
 
+    public class FileCreationInformation
+    {
+        public byte[] Content { get; set; }
+        public string Url { get; set; }
+        public bool Overwrite { get; set; }
+    }
+
+    public class File
+    {
+    }
+
+    public class FileCollection
+    {
+        private readonly ClientContext context;
+        private readonly Folder folder;
+
+        internal FileCollection(ClientContext context, Folder folder)
+        {
+            this.context = context;
+            this.folder = folder;
+        }
+
+        /// <summary>The file is written when the query runs.</summary>
+        public File Add(FileCreationInformation information)
+        {
+            context.Pending.Add(() =>
+            {
+                string path = Path.Combine(folder.LocalPath, information.Url);
+                if (!information.Overwrite && System.IO.File.Exists(path))
+                    throw new ServerException("A file with the name " + information.Url + " already exists.");
+                System.IO.File.WriteAllBytes(path, information.Content);
+            });
+            return new File();
+        }
+    }
+
     public class Folder
     {
-        internal Folder(string path) { LocalPath = path; }
+        internal Folder(ClientContext context, string path)
+        {
+            LocalPath = path;
+            Files = new FileCollection(context, this);
+        }
 
         internal string LocalPath { get; }
+
+        public FileCollection Files { get; }
     }
 
     public class Web
@@ -40,7 +82,7 @@ namespace Microsoft.SharePoint.Client
 
         public Folder GetFolderByServerRelativeUrl(string serverRelativeUrl)
         {
-            var folder = new Folder(Path.Combine(context.SiteFolder, (serverRelativeUrl ?? string.Empty).Trim('/')));
+            var folder = new Folder(context, Path.Combine(context.SiteFolder, (serverRelativeUrl ?? string.Empty).Trim('/')));
             context.Pending.Add(() =>
             {
                 if (!Directory.Exists(folder.LocalPath))

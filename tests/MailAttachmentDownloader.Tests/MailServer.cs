@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using AutoAttachmentDownloader;
 using MailAttachmentDownloader.BaseTools;
+using MailAttachmentDownloader.Database;
 using MailAttachmentDownloader.BaseTools.Rules;
 using MailAttachmentDownloader.BaseTools.Rules.Actions;
 using MailAttachmentDownloader.ProcessMessages;
@@ -22,6 +23,14 @@ namespace MailAttachmentDownloader.Tests
         public const ushort Pop3Port = 11110;
         public const int SmtpPort = 10025;
         public const int HttpPort = 18080;
+        public const int PostgresPort = 15432;
+        private const string PostgresBin = "/usr/lib/postgresql/15/bin/";
+
+        /// <summary>ODBC connection to the test PostgreSQL database, user "test".</summary>
+        public static string DatabaseConnection
+        {
+            get { return "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=" + PostgresPort + ";Database=postgres;Uid=test;"; }
+        }
         public const string User = "test";
         public const string Password = "secret";
 
@@ -52,6 +61,11 @@ namespace MailAttachmentDownloader.Tests
             Run("chown", "-R 65534:65534 " + Path.Combine(Folder, "home"));
             Run("dovecot", "-c " + Config);
             Directory.CreateDirectory(WebRoot);
+            string database = Path.Combine(Folder, "database");
+            Directory.CreateDirectory(database);
+            Run("chown", "postgres " + database);
+            Run("su", "postgres -c \"" + PostgresBin + "initdb -D " + database + "/data -A trust -U test\"");
+            Run("su", "postgres -c \"" + PostgresBin + "pg_ctl -w -D " + database + "/data -l " + database + "/log -o '-p " + PostgresPort + " -k " + database + " -c listen_addresses=127.0.0.1' start\"");
             smtp = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-m aiosmtpd -n -l 127.0.0.1:" + SmtpPort + " -c aiosmtpd.handlers.Mailbox " + SentMail) { UseShellExecute = false });
             http = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-m http.server " + HttpPort + " --bind 127.0.0.1 --directory " + WebRoot) { UseShellExecute = false, RedirectStandardError = true });
             Thread.Sleep(1000);
@@ -82,16 +96,28 @@ namespace MailAttachmentDownloader.Tests
         /// </summary>
         public string RunRule(string subject, string attachmentName, byte[] attachment, params DownloadAction[] actions)
         {
+            var group = new RuleGroup();
+            group.DownloadActionsList.AddRange(actions);
+            return RunGroup(group, subject, attachmentName, attachment);
+        }
+
+        /// <summary>
+        /// The same with a rule group of the test's own, which gets the subject rule and folder;
+        /// the settings know the test database as source "test".
+        /// </summary>
+        public string RunGroup(RuleGroup group, string subject, string attachmentName, byte[] attachment)
+        {
             string key = subject.Replace(' ', '-');
             Deliver(key + ".eml", Message(subject, attachmentName, attachment));
-            string folder = Path.Combine(Downloads, key);
-            var mail = new ProcessMail();
-            var group = new RuleGroup { GroupName = subject, OutputFolder = folder };
+            group.GroupName = subject;
+            group.OutputFolder = Path.Combine(Downloads, key);
             group.RegexRulesList.Add(new EMailRule(RuleFilterType.EMAIL_SUBJECT, subject));
-            group.DownloadActionsList.AddRange(actions);
-            mail.GetNewSettings().RuleGroups.Add(group);
+            var mail = new ProcessMail();
+            AdvancedSearchSettings settings = mail.GetNewSettings();
+            settings.RuleGroups.Add(group);
+            settings.DbConfig.dataSources["test"] = new DatabaseSource { ConnectionString = DatabaseConnection };
             Run(mail, Settings(MailServerType.IMAP));
-            return folder;
+            return group.OutputFolder;
         }
 
         /// <summary>
@@ -131,8 +157,9 @@ namespace MailAttachmentDownloader.Tests
 
         private static void Run(string program, string arguments)
         {
-            using (var process = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false }))
+            using (var process = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
             {
+                process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 if (process.ExitCode != 0)
                     throw new InvalidOperationException(program + " " + arguments + " exited with " + process.ExitCode);
@@ -143,6 +170,7 @@ namespace MailAttachmentDownloader.Tests
         {
             smtp.Kill();
             http.Kill();
+            Run("su", "postgres -c \"" + PostgresBin + "pg_ctl -D " + Path.Combine(Folder, "database", "data") + " stop\"");
             Run("dovecot", "-c " + Config + " stop");
             Thread.Sleep(200);
             try { Directory.Delete(Folder, true); } catch (IOException) { }

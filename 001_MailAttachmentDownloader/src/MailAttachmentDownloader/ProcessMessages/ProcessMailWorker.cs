@@ -12,6 +12,7 @@ using System.Collections;
 using MailAttachmentDownloader.BaseTools;
 using MailAttachmentDownloader.BaseTools.Rules;
 using MailAttachmentDownloader.BaseTools.Rules.Actions;
+using MailAttachmentDownloader.BaseTools.Extractions;
 using MailAttachmentDownloader.ProcessMessages;
 
 using System.Diagnostics;
@@ -203,6 +204,20 @@ namespace MailAttachmentDownloader.ProcessMessages
                 RuleGroup matched = tState.m_matchingRuleGroup;
                 if (matched != null)
                 {
+                    // The rule group's fields are extracted before its actions use them; a failed
+                    // extraction that must skip the rule runs the error actions instead.
+                    try
+                    {
+                        foreach (Extraction extraction in matched.Extractions)
+                        {
+                            extraction.ExtractData(filename, state, tState);
+                        }
+                    }
+                    catch (ExtractionFailedException e)
+                    {
+                        runErrorActions(session, matched, state, tState, messageid, partNum, name, filename, e.Message, false);
+                        return;
+                    }
                     runActions(session, matched, state, tState, messageid, partNum, name, filename);
                 }
 

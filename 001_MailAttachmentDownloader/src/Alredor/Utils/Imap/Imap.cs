@@ -1350,9 +1350,20 @@ namespace Alredor.Utils.Imap
         {
         }
 
+        /// <summary>
+        /// Fetches the message's text into the transient state once, when its rules or extractions
+        /// search the body.
+        /// </summary>
         public void DownloadAndSetMailMessage(ref BaseState state,
                                                TransientState tState, string messageid, bool saveBody)
         {
+            if (!saveBody || tState == null || tState.m_body != null || !tState.m_requiresBodySearch)
+            {
+                return;
+            }
+            string data = null;
+            downloadToString(ref state, tState, messageid, "TEXT", null, ref data);
+            tState.SetBody(data);
         }
 
         public void downloadToString(ref BaseState state

@@ -35,9 +35,29 @@ namespace MailAttachmentDownloader.BaseTools.Extractions
             FieldName = fieldName;
         }
 
+        /// <summary>
+        /// The text a source names: a header or body of the message, the account or folder, the
+        /// file name, or the contents of the file named by name.
+        /// </summary>
         public static string GetTextToReplace(ExtractionSource source, string name, BaseState bState, TransientState tState)
         {
             string unprocessedInput = string.Empty;
+            switch (source)
+            {
+                case ExtractionSource.EMAIL_FROM: unprocessedInput = tState.m_from; break;
+                case ExtractionSource.EMAIL_TO: unprocessedInput = tState.m_to; break;
+                case ExtractionSource.EMAIL_CCBCC: unprocessedInput = tState.m_cc; break;
+                case ExtractionSource.EMAIL_SUBJECT: unprocessedInput = tState.m_subject; break;
+                case ExtractionSource.EMAIL_DATE: unprocessedInput = tState.m_date; break;
+                case ExtractionSource.EMAIL_BODY: unprocessedInput = tState.m_body; break;
+                case ExtractionSource.EMAIL_BODY_PLAIN_TEXT: unprocessedInput = tState.GetEmailBody(true, false, false) ?? tState.m_body; break;
+                case ExtractionSource.EMAIL_FILENAME: unprocessedInput = System.IO.Path.GetFileName(name); break;
+                case ExtractionSource.MAILBOX_FOLDER:
+                case ExtractionSource.ACCOUNT_FOLDER: unprocessedInput = tState.m_mailboxFolder; break;
+                case ExtractionSource.ACCOUNT_EMAIL:
+                case ExtractionSource.ACCOUNT_MAILBOX: unprocessedInput = tState.m_accountEmail; break;
+                case ExtractionSource.FILE_CONTENTS: unprocessedInput = System.IO.File.Exists(name) ? System.IO.File.ReadAllText(name) : null; break;
+            }
             return unprocessedInput;
         }
     }
@@ -608,9 +628,29 @@ namespace MailAttachmentDownloader.BaseTools.Extractions
             Source = source;
         }
 
+        /// <summary>
+        /// Replaces the pattern in the source's text (only its first match when
+        /// ExtractFirstOccurenceOnly) and keeps the result as the field.
+        /// </summary>
         public override object ExtractData(string name, BaseState bState, TransientState tState)
         {
-            return null;
+            string textToReplace = GetTextToReplace(Source, name, bState, tState);
+            if (textToReplace == null)
+            {
+                return null;
+            }
+            string extracted;
+            if (ExtractFirstOccurenceOnly)
+            {
+                Match match = Regex.Match(textToReplace, Pattern, RegexOptions.Singleline);
+                extracted = match.Success ? match.Result(Replacement) : ExtractData(textToReplace);
+            }
+            else
+            {
+                extracted = ExtractData(textToReplace);
+            }
+            tState.AddExtraction(FieldName, extracted);
+            return extracted;
         }
 
         public string ExtractData(string textToReplace)

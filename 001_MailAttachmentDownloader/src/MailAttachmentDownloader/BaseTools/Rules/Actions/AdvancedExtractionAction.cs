@@ -20,20 +20,21 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
         public AdvancedExtraction Extraction { get; }
 
         /// <summary>
-        /// Always returns an empty array, whatever the name.
+        /// The lines of a sample file, to try an extraction on.
         /// </summary>
         public static string[] GetLinesFromFile(string name)
         {
-            return new string[0];
+            return System.IO.File.ReadAllLines(name);
         }
 
         /// <summary>
-        /// Adds no behaviour of its own and returns the base result, which is true.
+        /// Extracts its field from the saved file (or the message) for the actions after it.
         /// </summary>
         public override bool executeDownloadAction(Base session, string filename, string name, string messageid,
             string partNum, BaseState baseState, TransientState tState)
         {
-            return base.executeDownloadAction(session, filename, name, messageid, partNum, baseState, tState);
+            Extraction.ExtractData(filename, baseState, tState);
+            return true;
         }
 
         public override string GetDisplayString()

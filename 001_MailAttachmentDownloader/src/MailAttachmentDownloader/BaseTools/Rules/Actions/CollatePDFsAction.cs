@@ -3,6 +3,9 @@ using MailAttachmentDownloader.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
 
 namespace MailAttachmentDownloader.BaseTools.Rules.Actions
 {
@@ -29,29 +32,85 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
             return true;
         }
         /// <summary>
-        /// Returns true for each file without doing any work.
+        /// With ALL_SAVED_FILES_UNTIL_NOW, collates the PDFs saved so far on each file.
         /// </summary>
         public override bool executeDownloadAction(Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState)
         {
+            if (CollatePDFsFileTypes == CollatePDFsFileTypes.ALL_SAVED_FILES_UNTIL_NOW)
+            {
+                executeDownloadAction(SavedPdfs(tState), session, filename, name, messageid, partNum, baseState, tState, null);
+            }
             return true;
-        }
-
-        private List<string> executeDownloadAction(IEnumerable<string> filesToAppend, Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState, Exception messageProcessingException)
-        {
-            return new List<string>();
         }
 
         /// <summary>
-        /// Returns true at message completion without doing any work.
+        /// Appends the pages of the files into one new PDF beside the first, runs the child actions
+        /// on it and, if set, deletes the sources. Returns the PDF made (none for no files).
+        /// </summary>
+        private List<string> executeDownloadAction(IEnumerable<string> filesToAppend, Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState, Exception messageProcessingException)
+        {
+            var outputFiles = new List<string>();
+            var sources = filesToAppend.ToList();
+            if (sources.Count == 0)
+            {
+                return outputFiles;
+            }
+            string target = GetSaveFilename(sources, session, filename ?? sources[0], name, messageid, partNum, baseState, tState, outputFiles);
+            using (var output = new PdfDocument())
+            {
+                foreach (string source in sources)
+                {
+                    using (PdfDocument input = PdfReader.Open(source, PdfDocumentOpenMode.Import))
+                    {
+                        foreach (PdfPage page in input.Pages)
+                        {
+                            output.AddPage(page);
+                        }
+                    }
+                }
+                output.Save(target);
+            }
+            outputFiles.Add(target);
+            m_outputs.Add(target);
+            logger.Info("Collated into " + target + ":\n\t" + ImplodeList(sources));
+            if (DeleteAllSources)
+            {
+                sources.ForEach(File.Delete);
+            }
+            tState.AddSavedFile(target, session.GetLocalDB());
+            RunSubActions(session, target, Path.GetFileName(target), messageid, partNum, baseState, tState);
+            return outputFiles;
+        }
+
+        /// <summary>
+        /// With ALL_SAVED_FILES_BUT_ONCE_PER_EMAIL, collates the message's saved PDFs once it is
+        /// processed.
         /// </summary>
         public override bool executeMessageProcessCompleteAction(Base session, BaseState state, TransientState tState, string messageId, Exception messageProcessingException)
         {
+            if (CollatePDFsFileTypes == CollatePDFsFileTypes.ALL_SAVED_FILES_BUT_ONCE_PER_EMAIL && (messageProcessingException == null || IsErrorAction))
+            {
+                executeDownloadAction(SavedPdfs(tState), session, null, null, messageId, "final", state, tState, messageProcessingException);
+            }
             return true;
+        }
+
+        [NonSerialized]
+        private HashSet<string> m_outputs = new HashSet<string>();
+
+        private IEnumerable<string> SavedPdfs(TransientState tState)
+        {
+            return tState.getSavedFilesWithPath().Where(f => File.Exists(f) && !IsOutput(tState, f)
+                && (!PDFsOnly || f.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase))).ToList();
         }
 
         private bool IsOutput(TransientState tState, string filename)
         {
-            return false;
+            if (m_outputs == null)
+            {
+                m_outputs = new HashSet<string>();
+            }
+            return m_outputs.Contains(filename);
         }
 
         private string GetSaveFilename(IEnumerable<string> filesToAppend, Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState, List<string> outputFiles)

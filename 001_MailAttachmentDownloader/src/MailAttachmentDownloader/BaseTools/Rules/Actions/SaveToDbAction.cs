@@ -1,5 +1,7 @@
 using System;
+using System.Data.Odbc;
 using System.Linq;
+using System.Text.RegularExpressions;
 using log4net;
 
 using MailAttachmentDownloader.BaseTools.Rules;
@@ -51,9 +53,8 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
             }
             foreach (string sql in FormattedSqlTemplates)
             {
-                // The text being searched is lowercased but the tag is not, so this only matches
-                // if the tag and "EmailBody" compare equal in lowercase form.
-                if (sql != null && sql.ToLowerInvariant().Contains(DatabaseVariables.AttachmentFieldTagStart + "EmailBody" + DatabaseVariables.AttachmentFieldTagEnd))
+                // The text and the tag are both compared in lower case.
+                if (sql != null && sql.ToLowerInvariant().Contains((DatabaseVariables.AttachmentFieldTagStart + "EmailBody" + DatabaseVariables.AttachmentFieldTagEnd).ToLowerInvariant()))
                 {
                     return true;
                 }
@@ -80,19 +81,22 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
         public override bool executeMessageProcessCompleteAction(Base session, BaseState state, TransientState tState, string messageId, Exception messageProcessingException)
         {
             // The indexer throws if SourceName is not a key in dataSources, so a misconfigured
-            // source fails here even though the result is unused.
+            // source fails here.
             var source = tState.m_dbConfig.dataSources[SourceName];
+            if (RunOnceForEveryEmail && (messageProcessingException == null || IsErrorAction))
+            {
+                ExecuteSqlTemplates(source, FormattedSqlTemplates, TableName, null, null, messageId, null, tState, false, state);
+            }
             return true;
         }
 
         /// <summary>
-        /// Joins the templates with no separator, then splits on ';'. For example {"A;", "B"} gives
-        /// {"A", "B"}, and {"A", "B;"} gives {"AB", ""}, because a trailing ';' leaves an empty
-        /// last statement.
+        /// Joins the template lines with line breaks, then splits on ';'. For example {"A;", "B"}
+        /// gives {"A", "\nB"}, and a trailing ';' leaves an empty last statement.
         /// </summary>
         public static string[] FormatTemplatesForExecution(string[] templates)
         {
-            return String.Join("", templates).Split(new char[] { ';' });
+            return String.Join("\n", templates).Split(new char[] { ';' });
         }
 
         public static int ExecuteSqlTemplates(DatabaseSource source, string[] sqlTemplates, string tableName, string name, string originalName, string messageid, string partNum, TransientState tState, bool csv, BaseState bState)
@@ -109,9 +113,55 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
 
         }
 
+        /// <summary>
+        /// Runs each non-empty statement on the source and returns the rows they changed; in batch
+        /// mode all of them in one transaction.
+        /// </summary>
         private static int ExecuteSqlTemplates(DatabaseSource source, string[] sqlTemplates, string tableName, string name, string originalName, string messageid, string partNum, TransientState tState, bool csv, BaseState bState, bool batchMode)
         {
-            return 0;
+            int rows = 0;
+            using (OdbcConnection connection = source.getOdbcConnection())
+            {
+                connection.Open();
+                OdbcTransaction transaction = batchMode ? connection.BeginTransaction() : null;
+                foreach (string template in sqlTemplates ?? new string[0])
+                {
+                    if (string.IsNullOrWhiteSpace(template))
+                    {
+                        continue;
+                    }
+                    using (OdbcCommand command = CreateCommand(connection, template, name, originalName, messageid, partNum, tState, csv, bState))
+                    {
+                        command.Transaction = transaction;
+                        rows += command.ExecuteNonQuery();
+                    }
+                }
+                if (transaction != null)
+                {
+                    transaction.Commit();
+                }
+            }
+            return rows;
+        }
+
+        /// <summary>
+        /// The statement with each {Field} it fills replaced by a parameter holding the field's
+        /// value; placeholders with no value stay as written.
+        /// </summary>
+        protected static OdbcCommand CreateCommand(OdbcConnection connection, string template, string name, string originalName, string messageid, string partNum, TransientState tState, bool csv, BaseState bState)
+        {
+            OdbcCommand command = connection.CreateCommand();
+            command.CommandText = Regex.Replace(template, Regex.Escape(DatabaseVariables.AttachmentFieldTagStart) + @"\w+(\([^)]*\))?" + Regex.Escape(DatabaseVariables.AttachmentFieldTagEnd), match =>
+            {
+                string value = TemplateHelper.ReplaceTemplate(match.Value, name, originalName, messageid, partNum, tState, csv, bState);
+                if (value == match.Value)
+                {
+                    return match.Value;
+                }
+                command.Parameters.AddWithValue("@p" + command.Parameters.Count, value);
+                return "?";
+            });
+            return command;
         }
 
 

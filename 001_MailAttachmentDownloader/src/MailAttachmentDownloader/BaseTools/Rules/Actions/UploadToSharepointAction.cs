@@ -60,6 +60,26 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
             return "Upload to Sharepoint";
         }
 
+        /// <summary>
+        /// Uploads the saved file into the site's folder.
+        /// </summary>
+        public override bool executeDownloadAction(Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState)
+        {
+            using (var context = new ClientContext(SharepointSite))
+            {
+                ApplyCredentials(context);
+                var folder = context.Web.GetFolderByServerRelativeUrl(Folder);
+                folder.Files.Add(new FileCreationInformation
+                {
+                    Content = System.IO.File.ReadAllBytes(filename),
+                    Url = System.IO.Path.GetFileName(filename),
+                    Overwrite = OverwriteFiles
+                });
+                context.ExecuteQuery();
+            }
+            return true;
+        }
+
         private void ApplyCredentials(ClientContext context)
         {
             // Credential types are compared by exact, case-sensitive string; any other value falls
