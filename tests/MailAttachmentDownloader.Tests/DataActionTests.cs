@@ -94,6 +94,27 @@ namespace MailAttachmentDownloader.Tests
         }
 
         [Fact]
+        public void DocConversionMakesAPdfThatIsPrinted()
+        {
+            // Stand-in for the print spooler: an lp that keeps each job's file in a folder.
+            string bin = Path.Combine(server.Folder, "bin");
+            string printed = Path.Combine(server.Folder, "printed");
+            Directory.CreateDirectory(bin);
+            Directory.CreateDirectory(printed);
+            File.WriteAllText(Path.Combine(bin, "lp"), "#!/bin/sh\nfor f; do :; done\ncp \"$f\" " + printed + "/\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "lp")).WaitForExit();
+            System.Environment.SetEnvironmentVariable("PATH", bin + ":" + System.Environment.GetEnvironmentVariable("PATH"));
+
+            var conversion = new DocConversionAction { ConversionDetails = new System.Collections.Generic.List<ConversionDetail> { new ConversionDetail { ConvertFromType = DocConversionAction.ALL_KEY, ConvertToType = "PDF" } } };
+            conversion.SubActions.Add(new PrintAction { WaitToFinish = true });
+            string folder = server.RunRule("Data convert", "letter.txt", Encoding.ASCII.GetBytes("Dear customer"), conversion);
+
+            string pdf = Directory.GetFiles(folder, "*letter.pdf").Single();
+            Assert.Equal(1, Pages(pdf));
+            Assert.Equal(Path.GetFileName(pdf), Path.GetFileName(Directory.GetFiles(printed).Single()));
+        }
+
+        [Fact]
         public void UploadToSharepointPutsTheFileIntoTheSiteFolder()
         {
             string site = Path.Combine(server.Folder, "site");

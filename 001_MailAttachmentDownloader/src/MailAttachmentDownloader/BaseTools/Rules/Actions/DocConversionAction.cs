@@ -1,4 +1,7 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using MailAttachmentDownloader.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using MailAttachmentDownloader.Properties;
@@ -59,11 +62,95 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
         public bool IgnoreFailures { get; set; }
 
         /// <summary>
-        /// Always returns an empty array, whatever the source type.
+        /// The types a document of the given type can be converted to.
         /// </summary>
         public static string[] GetPossibleConversionTypesFor(string fromType)
         {
+            if (fromType == DOCX_KEY || fromType == ODT_KEY || fromType == HTML_KEY)
+            {
+                return new[] { "PDF", "DOCX", "ODT", "RTF", "HTML", "TXT" };
+            }
+            if (fromType == CELLS_KEY)
+            {
+                return new[] { "PDF", "XLSX", "ODS", "CSV", "HTML" };
+            }
+            if (fromType == ALL_KEY)
+            {
+                return new[] { "PDF" };
+            }
             return new string[0];
+        }
+
+        /// <summary>
+        /// Converts the saved file by each conversion whose source type it has, with LibreOffice
+        /// (soffice) running headless; each result is kept as a saved file and the child actions
+        /// run on it.
+        /// </summary>
+        public override bool executeDownloadAction(Base session, string filename, string name, string messageid, string partNum, BaseState baseState, TransientState tState)
+        {
+            string type = GetConversionTypeFor(Path.GetExtension(filename));
+            foreach (ConversionDetail detail in ConversionDetails ?? new List<ConversionDetail>())
+            {
+                if (detail.ConvertFromType != type && detail.ConvertFromType != ALL_KEY)
+                {
+                    continue;
+                }
+                try
+                {
+                    string target = Convert(filename, detail, session, name, messageid, partNum, baseState, tState);
+                    tState.m_convertedFilesForPrintAction[detail] = target;
+                    tState.AddSavedFile(target, session.GetLocalDB());
+                    RunSubActions(session, target, Path.GetFileName(target), messageid, partNum, baseState, tState);
+                    if (detail.RunRules)
+                    {
+                        RunAllRules(session, target, Path.GetFileName(target), messageid, partNum, baseState, tState);
+                    }
+                }
+                catch (Exception e)
+                {
+                    if (!IgnoreFailures)
+                    {
+                        throw;
+                    }
+                    logger.Warn("Conversion of " + filename + " to " + detail.ConvertToType + " failed", e);
+                }
+            }
+            if (DeleteFileAfterConversion)
+            {
+                File.Delete(filename);
+            }
+            return true;
+        }
+
+        private static string Convert(string filename, ConversionDetail detail, Base session, string name, string messageid, string partNum, BaseState baseState, TransientState tState)
+        {
+            string extension = GetExtension(null, detail.ConvertToType);
+            string work = Path.Combine(Path.GetTempPath(), "conversion-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(work);
+            try
+            {
+                var start = new ProcessStartInfo("soffice", "--headless --convert-to " + extension + " --outdir \"" + work + "\" \"" + filename + "\"") { UseShellExecute = false };
+                using (Process process = Process.Start(start))
+                {
+                    if (!process.WaitForExit(120000) || process.ExitCode != 0)
+                    {
+                        throw new Exception("soffice could not convert " + filename + " to " + extension);
+                    }
+                }
+                string converted = Directory.GetFiles(work).FirstOrDefault();
+                if (converted == null)
+                {
+                    throw new Exception("soffice made nothing from " + filename + " as " + extension);
+                }
+                string target = string.IsNullOrEmpty(detail.SaveFilenameFormat) ? Path.ChangeExtension(filename, extension)
+                    : FilenameActionUtils.GetFormattedSaveFilename(1, detail.SaveFilenameFormat, session.Title, filename, name, messageid, partNum, baseState, tState, false) + "." + extension;
+                File.Copy(converted, target, true);
+                return target;
+            }
+            finally
+            {
+                Directory.Delete(work, true);
+            }
         }
 
         public static string[] GetAllTypes()

@@ -27,12 +27,25 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
         }
 
         /// <summary>
-        /// Returns the base result, true.
+        /// Hands the saved file to the system's print spooler (lp), on PrinterName when one is
+        /// set; with WaitToFinish it waits until the job is queued.
         /// </summary>
         public override bool executeDownloadAction(Base session, String filename, String name, String messageid,
                                                    String partNum, BaseState baseState, TransientState tState)
         {
-            return base.executeDownloadAction(session, filename, name, messageid, partNum, baseState, tState);
+            string arguments = (string.IsNullOrEmpty(PrinterName) ? string.Empty : "-d \"" + PrinterName + "\" ") + "\"" + filename + "\"";
+            using (var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("lp", arguments) { UseShellExecute = false }))
+            {
+                if (WaitToFinish)
+                {
+                    process.WaitForExit();
+                    if (process.ExitCode != 0)
+                    {
+                        throw new Exception("Printing " + filename + " failed with exit code " + process.ExitCode);
+                    }
+                }
+            }
+            return true;
         }
 
     }
