@@ -70,6 +70,18 @@ namespace MailAttachmentDownloader.Tests
         }
 
         [Fact]
+        public void AdvancedExtractionReadsTheSavedFileToTheLineEnd()
+        {
+            var extraction = new AdvancedExtractionAction("Amount", ExtractionSource.FILE_CONTENTS);
+            extraction.Extraction.SearchRegEx = "Total:";
+            extraction.Extraction.ExtractionStrategy = ExtractionStrategy.END_OF_LINE;
+            extraction.Extraction.TransformRemoveSpaces = true;
+            string folder = server.RunRule("Data advanced", "totals.txt", Encoding.ASCII.GetBytes("Invoice\nTotal: 42.50\nThanks\n"),
+                extraction, new SaveMetaDataAction { IndexFormat = "{Amount}" });
+            Assert.Equal("42.50", File.ReadAllText(Directory.GetFiles(folder, "*" + SaveMetaDataAction.METADATA_EXTENSION).Single()));
+        }
+
+        [Fact]
         public void StoreCsvToDbStoresEachRow()
         {
             Query("CREATE TABLE orders (item TEXT, amount TEXT)");
