@@ -7,7 +7,6 @@ using System.ServiceModel;
 using System.Threading;
 using System.Windows.Forms;
 using MailAttachmentDownloader.Analytics;
-using MailAttachmentDownloader.Application;
 using MailAttachmentDownloader.BaseTools;
 using MailAttachmentDownloader.BaseTools.Folders;
 using MailAttachmentDownloader.BaseTools.Rules;

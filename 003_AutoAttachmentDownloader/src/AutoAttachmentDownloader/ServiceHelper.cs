@@ -1,5 +1,4 @@
 using System;
-using MailAttachmentDownloader.Exceptions;
 using log4net;
 using log4net.Core;
 using MailAttachmentDownloader.Utils;

@@ -5,6 +5,7 @@ namespace MailAttachmentDownloader.Properties
     /// </summary>
     public static class Resources
     {
+        public static string EmailAttachmentIconIndex { get { return "EmailAttachment"; } }
         public static string Base_LogAllExceptions_ { get { return " Inner: "; } }
         public static string Base_LogAllExceptions_Caused_by_ { get { return "Caused by: "; } }
         public static string Base_createFile_File_already_exists { get { return "File already exists"; } }
