@@ -181,6 +181,17 @@ namespace MailAttachmentDownloader.Tests
         }
 
         [Fact]
+        public void PluginBesideTheCoreFiltersAndExtracts()
+        {
+            // mailattachmentdownloader.plugin.dll, built from tests/MailAttachmentDownloader.TestPlugin
+            // into this folder, is loaded by the core.
+            string refused = server.RunRule("Plugin refuses", "refused.txt", Content, new SaveMetaDataAction { IndexFormat = "{PluginSubject}" });
+            string accepted = server.RunRule("Plugin accepts", "accepted.txt", Content, new SaveMetaDataAction { IndexFormat = "{PluginSubject}" });
+            Assert.False(Directory.Exists(refused) && Directory.GetFiles(refused).Any());
+            Assert.Equal("Plugin accepts", File.ReadAllText(Saved(accepted, "accepted.txt" + SaveMetaDataAction.METADATA_EXTENSION)));
+        }
+
+        [Fact]
         public void ActionGroupRunsItsChildren()
         {
             var group = new ActionGroup();

@@ -153,6 +153,35 @@ namespace MailAttachmentDownloader.ProcessMessages
         }
 
         /// <summary>
+        /// The message being processed, as the plugins take it: sender, recipients, subject and
+        /// body. Addresses that cannot be read are left out.
+        /// </summary>
+        public static System.Net.Mail.MailMessage BuildMailMessage(MailAttachmentDownloader.BaseTools.TransientState tState)
+        {
+            var message = new System.Net.Mail.MailMessage { Subject = tState.m_subject, Body = tState.m_body };
+            foreach (string from in Addresses(tState.m_from))
+            {
+                message.From = new System.Net.Mail.MailAddress(from);
+                break;
+            }
+            foreach (string to in Addresses(tState.m_to))
+            {
+                message.To.Add(to);
+            }
+            foreach (string cc in Addresses(tState.m_cc))
+            {
+                message.CC.Add(cc);
+            }
+            return message;
+        }
+
+        private static string[] Addresses(string header)
+        {
+            string csv = MailAttachmentDownloader.Utils.TemplateHelper.ExtractEmailsToCSV(header, false);
+            return csv.Length == 0 ? new string[0] : csv.Split(',');
+        }
+
+        /// <summary>
         /// The first enabled rule group whose file types take the attachment; null if none does.
         /// </summary>
         public MailAttachmentDownloader.BaseTools.Rules.RuleGroup FindMatchingRule(System.Collections.Generic.List<MailAttachmentDownloader.BaseTools.Rules.RuleGroup> ruleGroups, string name, string contentType)

@@ -121,10 +121,38 @@ namespace MailAttachmentDownloader.ProcessMessages
             }
         }
 
+        /// <summary>
+        /// Runs the message-complete actions, then tells the processing plugin: the processed
+        /// files, or the error. A plugin that throws EmailProcessingException for the error marks
+        /// the message done, so it is not processed again.
+        /// </summary>
         public void MessageProcessComplete(Base session, BaseState state, TransientState tState, 
             string messageId, Exception messageProcessingException)
         {
             RunAppliedActions(session, state, tState, messageId, messageProcessingException);
+            if (pluginHelper.ProcessingPlugin == null)
+            {
+                return;
+            }
+            if (messageProcessingException == null)
+            {
+                pluginHelper.ProcessingPlugin.AfterProcessingEmail(tState.m_accountEmail, messageId, tState.getSavedFilesWithPath(), MADPluginHelper.BuildMailMessage(tState));
+                return;
+            }
+            try
+            {
+                pluginHelper.ProcessingPlugin.OnException(tState.m_accountEmail, messageId, MADPluginHelper.BuildMailMessage(tState),
+                    new MailAttachmentDownloaderPluginAPI.EmailProcessingException(messageProcessingException.Message));
+            }
+            catch (MailAttachmentDownloaderPluginAPI.EmailProcessingException e)
+            {
+                logger.Info("Plugin stops reprocessing of " + messageId + ": " + e.Message);
+                var imapState = state as Alredor.Utils.Imap.ImapBaseState;
+                if (imapState != null)
+                {
+                    imapState.DownloadDone(state.m_currentFolder, session as Alredor.Utils.Imap.Imap, messageId, null);
+                }
+            }
         }
 
         public static void RunAppliedActions(Base session, BaseState state, TransientState tState, 
@@ -218,6 +246,19 @@ namespace MailAttachmentDownloader.ProcessMessages
                         runErrorActions(session, matched, state, tState, messageid, partNum, name, filename, e.Message, false);
                         return;
                     }
+                    // The plugins see the saved file before its actions, and may add fields for them.
+                    if (pluginHelper.ExtractionPlugin != null)
+                    {
+                        var fields = pluginHelper.ExtractionPlugin.ExtractFromEmail(tState.m_accountEmail, matched.GroupName, filename, name, messageid, MADPluginHelper.BuildMailMessage(tState));
+                        foreach (var field in fields ?? new Dictionary<string, object>())
+                        {
+                            tState.AddExtraction(field.Key, field.Value);
+                        }
+                    }
+                    if (pluginHelper.ProcessingPlugin != null)
+                    {
+                        pluginHelper.ProcessingPlugin.OnProcessFile(tState.m_accountEmail, matched.GroupName, filename, name, messageid, MADPluginHelper.BuildMailMessage(tState));
+                    }
                     runActions(session, matched, state, tState, messageid, partNum, name, filename);
                 }
 
@@ -255,6 +296,12 @@ namespace MailAttachmentDownloader.ProcessMessages
                 }
                 while (!matchingRuleGroup.MatchRule(m_settings, state, tState, messageid, partNum, contentType, name));
 
+                // The filtering plugin may refuse the attachment before it is saved.
+                if (pluginHelper.FilteringPlugin != null && !pluginHelper.FilteringPlugin.ShouldProcessAttachment(
+                    tState.m_accountEmail, matchingRuleGroup.GroupName, name, messageid, MADPluginHelper.BuildMailMessage(tState)))
+                {
+                    return null;
+                }
                 tState.m_matchingRuleGroup = matchingRuleGroup;
                 matchedPart.m_messageid = messageid;
                 matchedPart.m_partNum = partNum;
