@@ -247,9 +247,11 @@ namespace MailAttachmentDownloader.ProcessMessages
                         return;
                     }
                     // The plugins see the saved file before its actions, and may add fields for them.
+                    System.Net.Mail.MailMessage message = pluginHelper.ExtractionPlugin != null || pluginHelper.ProcessingPlugin != null
+                        ? MADPluginHelper.BuildMailMessage(tState) : null;
                     if (pluginHelper.ExtractionPlugin != null)
                     {
-                        var fields = pluginHelper.ExtractionPlugin.ExtractFromEmail(tState.m_accountEmail, matched.GroupName, filename, name, messageid, MADPluginHelper.BuildMailMessage(tState));
+                        var fields = pluginHelper.ExtractionPlugin.ExtractFromEmail(tState.m_accountEmail, matched.GroupName, filename, name, messageid, message);
                         foreach (var field in fields ?? new Dictionary<string, object>())
                         {
                             tState.AddExtraction(field.Key, field.Value);
@@ -257,7 +259,7 @@ namespace MailAttachmentDownloader.ProcessMessages
                     }
                     if (pluginHelper.ProcessingPlugin != null)
                     {
-                        pluginHelper.ProcessingPlugin.OnProcessFile(tState.m_accountEmail, matched.GroupName, filename, name, messageid, MADPluginHelper.BuildMailMessage(tState));
+                        pluginHelper.ProcessingPlugin.OnProcessFile(tState.m_accountEmail, matched.GroupName, filename, name, messageid, message);
                     }
                     runActions(session, matched, state, tState, messageid, partNum, name, filename);
                 }
