@@ -49,6 +49,7 @@ namespace MailAttachmentDownloader.Tests
             foreach (var sub in new[] { "new", "cur", "tmp" })
                 Directory.CreateDirectory(Path.Combine(Maildir, sub));
             Directory.CreateDirectory(Downloads);
+            Directory.CreateDirectory(Path.Combine(ExchangeMailbox, "INBOX"));
             File.WriteAllText(Path.Combine(Folder, "users"), User + ":{PLAIN}" + Password + ":65534:65534::" + Path.Combine(Folder, "home", User) + "\n");
             File.WriteAllText(Config, string.Join("\n",
                 "base_dir = " + Folder + "/run", "state_dir = " + Folder + "/state", "log_path = " + Folder + "/dovecot.log",
@@ -81,12 +82,16 @@ namespace MailAttachmentDownloader.Tests
             string path = Path.Combine(Maildir, "new", name);
             File.WriteAllText(path, message.Replace("\r\n", "\n").Replace("\n", "\r\n"));
             Run("chown", "65534:65534 " + path);
+            File.Copy(path, Path.Combine(ExchangeMailbox, "INBOX", name));
         }
+
+        /// <summary>The folder the Exchange stand-in serves as the mailbox; it gets each delivery too.</summary>
+        public string ExchangeMailbox { get { return Path.Combine(Folder, "exchange"); } }
 
         public MailServerSettings Settings(MailServerType type, string password = Password)
         {
             return new MailServerSettings("127.0.0.1", type == MailServerType.POP3 ? Pop3Port : ImapPort, User, Base.StringToSecureString(password),
-                false, type, KnownMailServer.OTHER, false, null, "Tests", null, null, false, null, true, "127.0.0.1", SmtpPort, false, null, false);
+                false, type, KnownMailServer.OTHER, false, null, "Tests", null, new Uri(ExchangeMailbox).AbsoluteUri, false, null, true, "127.0.0.1", SmtpPort, false, null, false);
         }
 
         /// <summary>

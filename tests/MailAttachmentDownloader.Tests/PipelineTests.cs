@@ -25,6 +25,7 @@ namespace MailAttachmentDownloader.Tests
         [Theory]
         [InlineData(MailServerType.IMAP)]
         [InlineData(MailServerType.POP3)]
+        [InlineData(MailServerType.EXCHANGE)]
         public void RunSavesOnlyTheMatchingAttachmentOnce(MailServerType type)
         {
             byte[] attachment = Enumerable.Range(0, 2000).Select(i => (byte)(i * 3)).ToArray();
