@@ -174,7 +174,7 @@ public sealed partial class ExtractionSettingsForm : Form {
 			// preview text and shows true or false.
 			if (_newExtraction == null)
 			{
-				bool match = EMailRule.checkMatch(null, null, rtxtText.Text, txtRegEx.Text, ResourceStringLoader.GetString(2050219953));
+				bool match = EMailRule.checkMatch(rtxtText.Text, txtRegEx.Text, ResourceStringLoader.GetString(2050219953));
 				lblResult.Text = (match ? "true" : "false");
 				return true;
 			}

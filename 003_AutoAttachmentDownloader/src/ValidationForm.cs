@@ -96,13 +96,14 @@ public sealed class ValidationForm : Form
 
     }
 
+    /// <summary>
+    /// Validate is enabled while at least one account will be ticked once this check applies.
+    /// </summary>
     private void emailList_ItemCheck(object sender, ItemCheckEventArgs e)
     {
-        object[] args = new object[3];
-        args[0] = this;
-        args[1] = sender;
-        args[2] = e;
-        ActionDispatcher.GetInstance().Invoke(ActionDispatcher.GetContext(), "Pi?h-F)l8>", args);
+        int ticked = GetCheckedEmails().Count
+            + (e.NewValue == CheckState.Checked ? 1 : 0) - (e.CurrentValue == CheckState.Checked ? 1 : 0);
+        m_validateButton.Enabled = ticked > 0;
     }
 
     private void validateButton_Click(object sender, EventArgs e)

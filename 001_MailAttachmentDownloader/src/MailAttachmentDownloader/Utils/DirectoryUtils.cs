@@ -9,6 +9,13 @@ namespace MailAttachmentDownloader.Utils
         private static readonly ILog log = LogManager.GetLogger(typeof(DirectoryUtils));
 
         /// <summary>
+        /// False for an empty path as well as a missing file.
+        /// </summary>
+        public static bool FileExists(String path)
+        {
+            return !String.IsNullOrEmpty(path) && File.Exists(path);
+        }
+        /// <summary>
         /// Creates the folder that will hold the given file path.
         /// </summary>
         public static void CreateDirectoryForFilename(String bodyFilename, String logPrefix)
