@@ -24,6 +24,47 @@ namespace MailAttachmentDownloader.BaseTools.Rules
         private MailAttachmentDownloaderApi.DownloadFileType m_downloadFileType;
         private ICollection<string> m_downloadFileTypeOtherList = new List<string>();
 
+        /// <summary>
+        /// How a rule group or action depends on another: none, a group another depends on, a
+        /// dependent group, parent or child, which way a rule and a group depend, and on what
+        /// step of a message an action runs.
+        /// </summary>
+        public enum DependencyType
+        {
+            NONE,
+            DEPENDENCY_FOR,
+            DEPENDENT,
+            PARENT,
+            CHILD,
+            RuleDependsOnGroup,
+            GroupDependsOnRule,
+            Download,
+            Completion,
+            Validity,
+            Failure
+        }
+
+        private string m_id;
+
+        /// <summary>
+        /// Identifies the group for the groups that depend on it; made on first use.
+        /// </summary>
+        public string ID
+        {
+            get
+            {
+                if (m_id == null) m_id = Guid.NewGuid().ToString();
+                return m_id;
+            }
+        }
+
+        public DependencyType RuleGroupDependency { get; set; }
+
+        /// <summary>
+        /// The ID of the group this one depends on.
+        /// </summary>
+        public string Dependency { get; set; }
+
         public void OnLoad()
         {
             
