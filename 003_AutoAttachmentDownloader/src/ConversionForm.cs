@@ -221,11 +221,8 @@ public sealed class ConversionForm : Form
 
     private void ConversionForm_FormClosing(object sender, FormClosingEventArgs e)
     {
-        object[] parameters = new object[] {
-                        this,
-                        sender,
-                        e };
-        ActionDispatcher.hz().agq(ActionDispatcher.ia(), "[QAVRF)l8>", parameters);
+        // OK needs a source and a target type.
+        e.Cancel = DialogResult == DialogResult.OK && (string.IsNullOrEmpty(ToBox.Text) || string.IsNullOrEmpty(FromBox.Text));
     }
 
     internal bool ShouldSkipHeader()

@@ -503,6 +503,10 @@ namespace AutoAttachmentDownloader {
             return null;
         }
 
+        public static OAuthClientSpecs discoverOAuthClientSpecsForSettings(MailAttachmentDownloader.BaseTools.MailServerSettings settings, bool canUserInteract, bool usesOAuthPassword) {
+            return settings == null ? null : discoverOAuthClientSpecs(canUserInteract, usesOAuthPassword, settings.Host, settings.SmtpEnabled);
+        }
+
         public static bool isHostGmail(string host) {
             // This is a plain substring test, so any host containing "gmail" in any letter case
             // matches. For example, "imap.gmail.com" matches.

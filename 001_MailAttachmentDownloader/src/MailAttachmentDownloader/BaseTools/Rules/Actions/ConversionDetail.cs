@@ -29,5 +29,10 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
         public bool AutofitRowsColumns { get; set; }
         public bool FitToPage { get; set; }
 
+        public string ImageCompression { get; set; }
+        public bool Margins { get; set; }
+        public bool EmailSkipAttachments { get; set; }
+        public bool EmailSkipHeader { get; set; }
+
     }
 }

@@ -43,6 +43,8 @@ namespace MailAttachmentDownloader.BaseTools.Rules.Actions
 
         [NonSerialized] private static string HTML_KEY = "\u27EAHTML\u27EB";
 
+        [NonSerialized] public static string EMAIL_KEY = "\u27EAEMAIL\u27EB";
+
         [NonSerialized] public static string ALL_KEY = "\u27EALAST_DOWNLOADED\u27EB";
 
         /// <summary>
