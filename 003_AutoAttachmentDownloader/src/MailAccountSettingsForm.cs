@@ -250,19 +250,19 @@ public sealed class MailAccountSettingsForm : System.Windows.Forms.Form
                 this.cbUseTLS.Checked = particularSettings.m_mailServerSettings.UseTLS;
                 switch (particularSettings.m_mailServerSettings.KnownMailServer)
                 {
-                    case KnownMailServer.Gmail:
+                    case KnownMailServer.GMAIL:
                         this.gmailRadio.Checked = true;
                         break;
-                    case KnownMailServer.Outlook:
+                    case KnownMailServer.HOTMAIL:
                         this.outlookRadio.Checked = true;
                         break;
-                    case KnownMailServer.Yahoo:
+                    case KnownMailServer.YAHOO:
                         this.yahooRadio.Checked = true;
                         break;
-                    case KnownMailServer.iCloud:
+                    case KnownMailServer.ICLOUD:
                         this.icloudRadio.Checked = true;
                         break;
-                    case KnownMailServer.None:
+                    case KnownMailServer.OTHER:
                         this.otherRadio.Checked = true;
                         break;
                 }
@@ -274,7 +274,7 @@ public sealed class MailAccountSettingsForm : System.Windows.Forms.Form
                     case MailServerType.POP3:
                         this.popRadio.Checked = true;
                         break;
-                    case MailServerType.Exchange:
+                    case MailServerType.EXCHANGE:
                         this.exchangeRadio.Checked = true;
                         break;
                     // Any unknown server type is shown as POP3, the same fallback
@@ -402,22 +402,22 @@ public sealed class MailAccountSettingsForm : System.Windows.Forms.Form
     {
         switch (KnownMailServerSettings.getMailServer(emailAddress.Text))
         {
-            case KnownMailServer.Yahoo:
+            case KnownMailServer.YAHOO:
                 yahooRadio.Checked = true;
                 yahooRadio.Refresh();
                 return true;
 
-            case KnownMailServer.Outlook:
+            case KnownMailServer.HOTMAIL:
                 outlookRadio.Checked = true;
                 outlookRadio.Refresh();
                 return true;
 
-            case KnownMailServer.Gmail:
+            case KnownMailServer.GMAIL:
                 gmailRadio.Checked = true;
                 gmailRadio.Refresh();
                 return true;
 
-            case KnownMailServer.iCloud:
+            case KnownMailServer.ICLOUD:
                 icloudRadio.Checked = true;
                 icloudRadio.Refresh();
                 return true;
@@ -457,7 +457,7 @@ public sealed class MailAccountSettingsForm : System.Windows.Forms.Form
         }
         else if (exchangeRadio.Checked)
         {
-            mailServerType = MailServerType.Exchange;
+            mailServerType = MailServerType.EXCHANGE;
         }
         else
         {
@@ -467,23 +467,23 @@ public sealed class MailAccountSettingsForm : System.Windows.Forms.Form
         KnownMailServer knownMailServer;
         if (outlookRadio.Checked)
         {
-            knownMailServer = KnownMailServer.Outlook;
+            knownMailServer = KnownMailServer.HOTMAIL;
         }
         else if (gmailRadio.Checked)
         {
-            knownMailServer = KnownMailServer.Gmail;
+            knownMailServer = KnownMailServer.GMAIL;
         }
         else if (yahooRadio.Checked)
         {
-            knownMailServer = KnownMailServer.Yahoo;
+            knownMailServer = KnownMailServer.YAHOO;
         }
         else if (icloudRadio.Checked)
         {
-            knownMailServer = KnownMailServer.iCloud;
+            knownMailServer = KnownMailServer.ICLOUD;
         }
         else
         {
-            knownMailServer = KnownMailServer.None;
+            knownMailServer = KnownMailServer.OTHER;
         }
 
         AdvancedSearchSettings newSettings = GetNewSettings();
@@ -789,7 +789,7 @@ public sealed class MailAccountSettingsForm : System.Windows.Forms.Form
         {
             return;
         }
-        this.SetupKnown(KnownMailServer.Yahoo);
+        this.SetupKnown(KnownMailServer.YAHOO);
         this.ConfigureServers(false);
         HandleProcessMailEvent(new BaseEvent(ProcessMailEventType.PopUpEvent,
              "Got Yahoo server info Select Yahoo mail by default.", true));
@@ -802,7 +802,7 @@ public sealed class MailAccountSettingsForm : System.Windows.Forms.Form
         {
             return;
         }
-        this.SetupKnown(KnownMailServer.Gmail);
+        this.SetupKnown(KnownMailServer.GMAIL);
         this.ConfigureServers(false);
         this.HandleProcessMailEvent(new BaseEvent(ProcessMailEventType.PopUpEvent,
                               "Got GMail server info. Select GMail mail by default.", true));
@@ -819,7 +819,7 @@ public sealed class MailAccountSettingsForm : System.Windows.Forms.Form
         {
             return;
         }
-        this.SetupKnown(KnownMailServer.Outlook);
+        this.SetupKnown(KnownMailServer.HOTMAIL);
         this.ConfigureServers(false);
         this.HandleProcessMailEvent(new BaseEvent(ProcessMailEventType.PopUpEvent,
                               "Got Microsoft/Hotmail/Outlook server info. Select Exchange OWA polling by default.", true));
@@ -832,7 +832,7 @@ public sealed class MailAccountSettingsForm : System.Windows.Forms.Form
         {
             return;
         }
-        this.SetupKnown(KnownMailServer.iCloud);
+        this.SetupKnown(KnownMailServer.ICLOUD);
         this.ConfigureServers(false);
         this.HandleProcessMailEvent(new BaseEvent(ProcessMailEventType.PopUpEvent,
                               ResourceStringLoader.GetString(2050167764), true));
@@ -1278,7 +1278,7 @@ public sealed class MailAccountSettingsForm : System.Windows.Forms.Form
             // For Outlook with OAuth, turning on the relay asks the user. OK empties the password
             // and drops the OAuth flag, so a plain password must be entered. Cancel leaves the
             // relay on with the OAuth password.
-            if (smtpEnabled.Checked && settings.OAuthClientSpecs != null && settings.KnownMailServer == KnownMailServer.Outlook && MessageBox.Show(ResourceStringLoader.GetString(2050169271), ResourceStringLoader.GetString(2050169208), MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk) == DialogResult.OK)
+            if (smtpEnabled.Checked && settings.OAuthClientSpecs != null && settings.KnownMailServer == KnownMailServer.HOTMAIL && MessageBox.Show(ResourceStringLoader.GetString(2050169271), ResourceStringLoader.GetString(2050169208), MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk) == DialogResult.OK)
             {
                 SetPasswordTextBoxesToSecureString(Base.StringToSecureString(string.Empty));
                 GetNewSettings().usesOAuthPassword = false;

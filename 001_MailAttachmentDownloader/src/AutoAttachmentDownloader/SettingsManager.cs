@@ -610,6 +610,24 @@ namespace AutoAttachmentDownloader {
             }
         }
 
+        public void DeleteCachedCredentials(string account) {
+            LogonLogoffHelper.DeleteCredentials(account, m_runAsService);
+        }
+
+        /// <summary>
+        /// What the rule editor copied, kept for the next editor this program opens.
+        /// </summary>
+        public MailAttachmentDownloader.BaseTools.Rules.Actions.DownloadAction CopiedDownloadAction;
+        public MailAttachmentDownloader.BaseTools.Rules.EMailRule CopiedEMailRule;
+        public MailAttachmentDownloader.BaseTools.Extractions.Extraction CopiedExtraction;
+
+        /// <summary>
+        /// "SaveToFolder" reads "Save To Folder".
+        /// </summary>
+        public static string SplitCamelCase(string text) {
+            return System.Text.RegularExpressions.Regex.Replace(text, "(?<=[a-z0-9])(?=[A-Z])", " ");
+        }
+
         public static bool IsFolderWritable(string directoryName) {
             m_log.Debug("IsFolderWritable: Directory=" + directoryName);
             try {

@@ -22,6 +22,7 @@ namespace MailAttachmentDownloaderApi
         ProcessMailEventType EventType { get; set; }
         string StatusString { get; set; }
         string FilenameOrFolder { get; set; }
+        bool IsFatalError();
     }
 
     public interface IProcessSearchResultEvent : IProcessMailEvent
@@ -67,7 +68,12 @@ namespace MailAttachmentDownloaderApi
         ID,
         DATE,
         SUBJECT,
-        FILENAME
+        FILENAME,
+        Account,
+        Time,
+        From = FROM,
+        Date = DATE,
+        Subject = SUBJECT
     }
 
     /// <summary>
@@ -77,6 +83,9 @@ namespace MailAttachmentDownloaderApi
     {
         public const string ERROR_CONSOLE = "Error";
         public const string EMAIL_FOLDERS_PROTOCOL = "Email folders";
+        public const string UPLOADING = "Uploading ";
+        public const string SERVICE_CONSOLE = "Service";
+        public const string WARNING_CONSOLE = "Warning ";
     }
 
     /// <summary>

@@ -315,7 +315,7 @@ namespace AutoAttachmentDownloader
 
                 try
                 {
-                    ErrorAnalytics.SendExceptionToBugTracker(new Exception(ResourceStringLoader.GetString(2050192951) + ex.Message, ex));
+                    ErrorAnalytics.SendToErrorTracker(new Exception(ResourceStringLoader.GetString(2050192951) + ex.Message, ex));
                 }
                 catch (Exception)
                 {
@@ -382,7 +382,7 @@ namespace AutoAttachmentDownloader
 
                 try
                 {
-                    ErrorAnalytics.SendExceptionToBugTracker(new Exception(ResourceStringLoader.GetString(2050193803) + ex.Message, ex));
+                    ErrorAnalytics.SendToErrorTracker(new Exception(ResourceStringLoader.GetString(2050193803) + ex.Message, ex));
                 }
                 catch (Exception)
                 {
@@ -837,7 +837,7 @@ namespace AutoAttachmentDownloader
 
                 try
                 {
-                    ErrorAnalytics.SendExceptionToBugTracker(new Exception(ResourceStringLoader.GetString(2050194150) + ex.Message, ex));
+                    ErrorAnalytics.SendToErrorTracker(new Exception(ResourceStringLoader.GetString(2050194150) + ex.Message, ex));
                 }
                 catch (Exception)
                 {

@@ -337,7 +337,7 @@ namespace AutoAttachmentDownloader
 
                 MailProcessor.InvalidateCredentials();
 
-                if (log.IsEnabledFor(log4net.Core.Level.Info))
+                if (log.Logger.IsEnabledFor(log4net.Core.Level.Info))
                     log.Info(ResourceStringLoader.GetString(2050199631) + AccountComboBox.Text);
 
                 if (RememberPasswordCheck.Checked)
@@ -354,7 +354,7 @@ namespace AutoAttachmentDownloader
             if (RunLock.IsSet())
                 return;
 
-            if (log.IsEnabledFor(log4net.Core.Level.Info))
+            if (log.Logger.IsEnabledFor(log4net.Core.Level.Info))
                 log.Info(ResourceStringLoader.GetString(2050200459) + AccountComboBox.Text);
 
             if (ResolveSavedCredentials(true))
@@ -603,7 +603,7 @@ namespace AutoAttachmentDownloader
                 {
                     log.Warn(ResourceStringLoader.GetString(2050200139) + stage + ResourceStringLoader.GetString(2050179317) + e.Message);
 
-                    ErrorAnalytics.SendExceptionToBugTracker(new Exception(ResourceStringLoader.GetString(2050200988) + e.Message, e));
+                    ErrorAnalytics.SendToErrorTracker(new Exception(ResourceStringLoader.GetString(2050200988) + e.Message, e));
                 }
             }
 
@@ -652,7 +652,7 @@ namespace AutoAttachmentDownloader
 
                     // No error report is sent when processing was cancelled.
                     if (!MailProcessor.IsCancelled())
-                        ErrorAnalytics.SendExceptionToBugTracker(new Exception(ResourceStringLoader.GetString(2050200875) + e.Message, e));
+                        ErrorAnalytics.SendToErrorTracker(new Exception(ResourceStringLoader.GetString(2050200875) + e.Message, e));
                 }
                 finally
                 {

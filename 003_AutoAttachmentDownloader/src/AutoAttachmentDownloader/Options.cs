@@ -467,8 +467,7 @@ namespace AutoAttachmentDownloader
 
             // IsShuttingDown is passed in here, so its value from the service switch handling
             // above decides how settings are loaded.
-            settingsManager = new SettingsManager(MailProcessor, IsShuttingDown, AssemblyHelper.GetAssemblyTitle(),
-                GetCommonBasetTimeForExpressionsEvaluation());
+            settingsManager = new SettingsManager(MailProcessor, IsShuttingDown, AssemblyHelper.GetAssemblyTitle());
 
             setUpComboBoxes();
 
@@ -600,7 +599,7 @@ namespace AutoAttachmentDownloader
                 // For paid-up licences or Exchange with domain credentials no password is entered,
                 // so the box and remember option are disabled and any remembered password is
                 // deleted.
-                if (IsPaidUp() || (c_MailServerSettings != null && c_MailServerSettings.MailServerType == MailServerType.Exchange
+                if (IsPaidUp() || (c_MailServerSettings != null && c_MailServerSettings.MailServerType == MailServerType.EXCHANGE
                           && c_MailServerSettings.ExchangeUseDomainCreds))
                 {
                     ((Control)PasswordBox).Enabled = false;
@@ -874,7 +873,7 @@ namespace AutoAttachmentDownloader
                 // warning below is always logged.
                 try
                 {
-                    ErrorAnalytics.SendToBugTracker(e, mail.EventType.ToString(), MailProcessor.OtherSettings.m_mailServerSettings,
+                    ErrorAnalytics.SendToErrorTracker(e, mail.EventType.ToString(), MailProcessor.OtherSettings.m_mailServerSettings,
                         (BaseSearchSettings)GetAdvancedSearchSettings(), null, null);
                 }
                 catch (Exception)

@@ -45,6 +45,10 @@ namespace MailAttachmentDownloader.BaseTools
         public Boolean m_sysTrayApp = false;
         public Boolean m_baloonTips = false;
 
+        public bool lookInsideNestedAttachments;
+        public bool skipValidation;
+        public string bugsnagKey;
+
         public GlobalSearchSettings(List<RuleGroup> ruleGroups
             , List<String> selectedAccounts, DatabaseConfig dbConfig, bool? ruleGroupsEnabled)
         {

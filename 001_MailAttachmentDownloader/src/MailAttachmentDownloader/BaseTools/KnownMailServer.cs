@@ -10,6 +10,7 @@ namespace MailAttachmentDownloader.BaseTools
         HOTMAIL,
         GMAIL,
         OTHER,
-        EXCHANGE
+        EXCHANGE,
+        ICLOUD
     }
 }

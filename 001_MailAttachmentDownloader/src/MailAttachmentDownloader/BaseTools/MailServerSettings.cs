@@ -57,6 +57,10 @@ namespace MailAttachmentDownloader.BaseTools
             {
                 return KnownMailServer.YAHOO;
             }
+            else if (email.Contains("icloud"))
+            {
+                return KnownMailServer.ICLOUD;
+            }
 
             return KnownMailServer.OTHER;
         }
@@ -81,6 +85,8 @@ namespace MailAttachmentDownloader.BaseTools
                     return new KnownMailServerSettings("imap-mail.outlook.com", "993", true, true, "smtp-mail.outlook.com", 587, true);
                 case KnownMailServer.GMAIL:
                     return new KnownMailServerSettings("imap.gmail.com", "993", true, true, "smtp.gmail.com", 465, true);
+                case KnownMailServer.ICLOUD:
+                    return new KnownMailServerSettings("imap.mail.me.com", "993", true, true, "smtp.mail.me.com", 587, true);
                 default:
                     throw new Exception("Unknown mail server");
             }
@@ -100,8 +106,9 @@ namespace MailAttachmentDownloader.BaseTools
             OAuthClientSpecs oAuthClientSpecs, string productTitle, string exchangeCustomDomain,
             string exchangeCustomServiceUrl, bool exchangeUseDomainCreds, string exchangeServerVersion,
             bool smtpEnabled, string smtpHost, int smtpPort, bool smtpTls,
-            AutoAttachmentDownloader.SettingsManager settingsManager, bool useExchangeImpersonation)
+            AutoAttachmentDownloader.SettingsManager settingsManager, bool useExchangeImpersonation, bool exchangeOnPremOnly = false)
         {
+            this.exchangeOnPremOnly = exchangeOnPremOnly;
             this.Host = host;
             this.Port = port;
             this.Username = username;
@@ -123,6 +130,8 @@ namespace MailAttachmentDownloader.BaseTools
             SettingsManager = settingsManager;
             this.useExchangeImpersonation = useExchangeImpersonation;
         }
+
+        public bool exchangeOnPremOnly;
 
         private KnownMailServer knownMailServer;
 

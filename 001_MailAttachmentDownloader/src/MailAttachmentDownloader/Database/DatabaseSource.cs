@@ -16,6 +16,11 @@ namespace MailAttachmentDownloader.Database
 
         public string ConnectionString { get; set; }
 
+        public string driverName
+        {
+            get { return new OdbcConnectionStringBuilder(ConnectionString ?? string.Empty).Driver; }
+        }
+
         public OdbcConnection getOdbcConnection()
         {
             return new OdbcConnection(ConnectionString);

@@ -21,11 +21,34 @@ namespace MailAttachmentDownloader.OAuth
     public abstract class OAuthProvider : IOAuthProvider
     {
         public abstract OAuthState refreshState(string refreshToken);
+
+        /// <summary>
+        /// The providers keep nothing between sign-ins; the refresh token lives in the password slot.
+        /// </summary>
+        public virtual void deleteCachedState(string account)
+        {
+        }
     }
 
     public static class OAuthClientSpecFactory
     {
         public static bool useEmbeddedBrowser;
+
+        /// <summary>
+        /// Gmail accounts sign in with Google's client, Outlook accounts and online Exchange with
+        /// Microsoft's; other servers, and any account without the OAuth flag, take a password.
+        /// </summary>
+        public static OAuthClientSpecs discoverOAuthClientSpecs(bool exchangeOnPremOnly, string host, bool smtpEnabled,
+            MailServerType serverType, KnownMailServer knownMailServer, bool canUserInteract, bool usesOAuthPassword)
+        {
+            if (!usesOAuthPassword)
+                return null;
+            if (knownMailServer == KnownMailServer.GMAIL || AutoAttachmentDownloader.SettingsManager.isHostGmail(host))
+                return new GMailOAuthClientSpecs(smtpEnabled);
+            if (knownMailServer == KnownMailServer.HOTMAIL || (serverType == MailServerType.EXCHANGE && !exchangeOnPremOnly))
+                return new OutlookOAuthClientSpecs();
+            return null;
+        }
     }
 
     /// <summary>
