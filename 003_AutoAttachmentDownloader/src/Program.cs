@@ -30,7 +30,7 @@ internal static class Program
 		{
 			// The command line is validated only when neither Options check accepts args; a parse
 			// failure shows the help text and exits before logging or the form is set up.
-			if (!Options.dvu(args) && !Options.ebm(args))
+			if (!Options.TryParseServiceCommands(args) && !Options.parseLogUploadCommands(args))
 			{
 				try
 				{

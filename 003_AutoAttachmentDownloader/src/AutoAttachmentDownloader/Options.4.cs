@@ -1107,6 +1107,18 @@ namespace AutoAttachmentDownloader
             RunDownloadCycle();
         }
 
+        protected override void WndProc(ref Message m)
+        {
+            // A second start of the program asks this instance to show its window.
+            if (m.Msg != 0 && m.Msg == WindowMessageNative.RegisteredMessageId)
+            {
+                Show();
+                WindowState = FormWindowState.Normal;
+                Activate();
+            }
+            base.WndProc(ref m);
+        }
+
         protected override void Dispose(bool disposing)
         {
             // Components is disposed only on an explicit Dispose, not from the finalizer.

@@ -402,6 +402,14 @@ namespace AutoAttachmentDownloader
         private TextBox bugsnagKeyBox;
 
         /// <summary>
+        /// The service starts the window with "MinimizeToTray" and, optionally, the account to run.
+        /// </summary>
+        public static bool TryParseServiceCommands(string[] s)
+        {
+            return s != null && s.Length > 0 && s[0] == "MinimizeToTray";
+        }
+
+        /// <summary>
         /// Launch options
         /// </summary>
         /// <param name="s"></param>
