@@ -12,6 +12,7 @@ using MailAttachmentDownloader.BaseTools.Folders;
 using MailAttachmentDownloader.BaseTools.Rules;
 using MailAttachmentDownloader.OAuth;
 using MailAttachmentDownloader.ProcessMessages;
+using MailAttachmentDownloader.Utils;
 using MailAttachmentDownloaderApi;
 using log4net;
 
@@ -400,6 +401,38 @@ namespace AutoAttachmentDownloader
         private Button BrowseFolderButton;
         private Label BrowseLabel;
         private TextBox bugsnagKeyBox;
+
+        /// <summary>
+        /// Where the licence key file is kept, in the program's or the service's settings folder.
+        /// </summary>
+        public static string licenseKeySavePath(bool runAsService)
+        {
+            return System.IO.Path.Combine(SettingsManager.GetSettingsFolder(runAsService), "license.key");
+        }
+
+        /// <summary>
+        /// A loaded licence that is not a trial.
+        /// </summary>
+        private bool IsPaidUp()
+        {
+            return LicenseLoaded && License != null && !License.IsTrial();
+        }
+
+        /// <summary>
+        /// Loads a stored setting of the program.
+        /// </summary>
+        public static string LSK(string key)
+        {
+            return RegistryUtils.GetValue(key);
+        }
+
+        /// <summary>
+        /// Stores a setting of the program.
+        /// </summary>
+        public static void SSK(string key, string value)
+        {
+            RegistryUtils.SetValue(key, value);
+        }
 
         /// <summary>
         /// The service starts the window with "MinimizeToTray" and, optionally, the account to run.
