@@ -411,6 +411,24 @@ namespace AutoAttachmentDownloader
         }
 
         /// <summary>
+        /// The selected account's settings, held by the mail processor; never null.
+        /// </summary>
+        private AdvancedSearchSettings GetActiveSettings()
+        {
+            return MailProcessor.GetNewSettings();
+        }
+
+        private AdvancedSearchSettings GetCurrentSearchSettings()
+        {
+            return GetActiveSettings();
+        }
+
+        private AdvancedSearchSettings GetAdvancedSearchSettings()
+        {
+            return GetActiveSettings();
+        }
+
+        /// <summary>
         /// A loaded licence that is not a trial.
         /// </summary>
         private bool IsPaidUp()
