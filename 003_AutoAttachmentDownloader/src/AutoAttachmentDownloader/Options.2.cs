@@ -280,7 +280,7 @@ namespace AutoAttachmentDownloader
 
                 if (!settingsManager.SaveGlobalSettings(globalSettings))
                 {
-                    HandleProcessEvent(new BaseEvent(ProcessMailEventType.Error, ResourceStringLoader.GetString(2050193158), true));
+                    HandleProcessEvent(false, new BaseEvent(ProcessMailEventType.Error, ResourceStringLoader.GetString(2050193158), true));
                 }
                 else
                 {
@@ -304,14 +304,14 @@ namespace AutoAttachmentDownloader
                     if (!settingsManager.SaveOtherSettings(AccountComboBox.Text, otherSettings))
                     {
                         log.Debug(ResourceStringLoader.GetString(2050193044));
-                        HandleProcessEvent(new BaseEvent(ProcessMailEventType.Error, ResourceStringLoader.GetString(2050193158), true));
+                        HandleProcessEvent(false, new BaseEvent(ProcessMailEventType.Error, ResourceStringLoader.GetString(2050193158), true));
                     }
                 }
             }
             catch (Exception ex)
             {
                 log.Error(ResourceStringLoader.GetString(2050193032), ex);
-                HandleProcessEvent(new BaseEvent(ProcessMailEventType.Error, ResourceStringLoader.GetString(2050193124) + ex.Message, true));
+                HandleProcessEvent(false, new BaseEvent(ProcessMailEventType.Error, ResourceStringLoader.GetString(2050193124) + ex.Message, true));
 
                 try
                 {
@@ -519,7 +519,7 @@ namespace AutoAttachmentDownloader
                         return;
                     }
 
-                    HandleProcessEvent(new BaseEvent(ProcessMailEventType.Busy, ResourceStringLoader.GetString(2050193543)));
+                    HandleProcessEvent(false, new BaseEvent(ProcessMailEventType.Busy, ResourceStringLoader.GetString(2050193543)));
 
                     AdvancedSearchSettings settings = null;
 
@@ -828,7 +828,7 @@ namespace AutoAttachmentDownloader
                     }
 
                     log.Debug(ResourceStringLoader.GetString(2050194244));
-                    HandleProcessEvent(new BaseEvent(ProcessMailEventType.Idle, ResourceStringLoader.GetString(2050194066)));
+                    HandleProcessEvent(false, new BaseEvent(ProcessMailEventType.Idle, ResourceStringLoader.GetString(2050194066)));
                 }
             }
             catch (Exception ex)
@@ -843,7 +843,7 @@ namespace AutoAttachmentDownloader
                 {
                 }
 
-                HandleProcessEvent(new BaseEvent(ProcessMailEventType.Error, ResourceStringLoader.GetString(2050194139) + ex.Message, true));
+                HandleProcessEvent(false, new BaseEvent(ProcessMailEventType.Error, ResourceStringLoader.GetString(2050194139) + ex.Message, true));
 
                 if (IsInteractive() & showErrors)
                 {
@@ -857,11 +857,11 @@ namespace AutoAttachmentDownloader
                 // Busy.
                 if (AccountComboBox.Text.Length == 0)
                 {
-                    HandleProcessEvent(new BaseEvent(ProcessMailEventType.Idle, ResourceStringLoader.GetString(2050193930)));
+                    HandleProcessEvent(false, new BaseEvent(ProcessMailEventType.Idle, ResourceStringLoader.GetString(2050193930)));
                 }
                 else
                 {
-                    HandleProcessEvent(new BaseEvent(ProcessMailEventType.Idle, string.Empty, true));
+                    HandleProcessEvent(false, new BaseEvent(ProcessMailEventType.Idle, string.Empty, true));
                 }
 
                 UpdateControlStates();

@@ -841,17 +841,28 @@ namespace AutoAttachmentDownloader
                 DownloadObserver.SetReadyLabel();
         }
 
+        private delegate void StatusCallback(IProcessMailEvent mail);
+
+        /// <summary>
+        /// Receives the mail processor's events; a finished batch completes the run.
+        /// </summary>
+        private void OnMadEvent(IProcessMailEvent mail)
+        {
+            HandleProcessEvent(mail.EventType == ProcessMailEventType.BATCH_COMPLETE
+                || mail.EventType == ProcessMailEventType.BATCH_COMPLETE_WITH_WARNINGS, mail);
+        }
+
         private void HandleProcessEvent(bool isComplete, IProcessMailEvent mail)
         {
             string s = mail.StatusString;
             try
             {
-                // Calls from a worker thread are marshalled to the UI thread with just the status
-                // text, going through OnMadEvent instead of this method.
+                // Calls from a worker thread are marshalled to the UI thread, going through
+                // OnMadEvent instead of this method.
                 if (ResultsListView.InvokeRequired)
                 {
                     StatusCallback d = new StatusCallback(OnMadEvent);
-                    ResultsListView.Invoke(d, new object[] { s });
+                    ResultsListView.Invoke(d, new object[] { mail });
                 }
                 else
                 {
