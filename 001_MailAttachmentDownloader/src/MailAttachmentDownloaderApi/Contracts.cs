@@ -70,10 +70,7 @@ namespace MailAttachmentDownloaderApi
         SUBJECT,
         FILENAME,
         Account,
-        Time,
-        From = FROM,
-        Date = DATE,
-        Subject = SUBJECT
+        Time
     }
 
     /// <summary>

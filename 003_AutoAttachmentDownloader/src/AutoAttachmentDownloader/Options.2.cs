@@ -412,17 +412,17 @@ namespace AutoAttachmentDownloader
 
                 if (DeleteAfterCheck.Checked)
                 {
-                    settings.FilenameOrdering.Add(Fields.From);
+                    settings.FilenameOrdering.Add(Fields.FROM);
                 }
 
                 if (AutoStartCheck.Checked)
                 {
-                    settings.FilenameOrdering.Add(Fields.Subject);
+                    settings.FilenameOrdering.Add(Fields.SUBJECT);
                 }
 
                 if (ReplaceExistingCheck.Checked)
                 {
-                    settings.FilenameOrdering.Add(Fields.Date);
+                    settings.FilenameOrdering.Add(Fields.DATE);
                 }
 
                 if (CreateDatedFolderCheck.Checked)
@@ -646,9 +646,9 @@ namespace AutoAttachmentDownloader
                         if (settings.FilenameOrdering != null)
                         {
                             DebugLogCheck.Checked = settings.FilenameOrdering.Contains(Fields.Account);
-                            DeleteAfterCheck.Checked = settings.FilenameOrdering.Contains(Fields.From);
-                            ReplaceExistingCheck.Checked = settings.FilenameOrdering.Contains(Fields.Date);
-                            AutoStartCheck.Checked = settings.FilenameOrdering.Contains(Fields.Subject);
+                            DeleteAfterCheck.Checked = settings.FilenameOrdering.Contains(Fields.FROM);
+                            ReplaceExistingCheck.Checked = settings.FilenameOrdering.Contains(Fields.DATE);
+                            AutoStartCheck.Checked = settings.FilenameOrdering.Contains(Fields.SUBJECT);
                             CreateDatedFolderCheck.Checked = settings.FilenameOrdering.Contains(Fields.Time);
                         }
 

@@ -108,7 +108,6 @@ namespace MailAttachmentDownloader.BaseTools
             bool smtpEnabled, string smtpHost, int smtpPort, bool smtpTls,
             AutoAttachmentDownloader.SettingsManager settingsManager, bool useExchangeImpersonation, bool exchangeOnPremOnly = false)
         {
-            this.exchangeOnPremOnly = exchangeOnPremOnly;
             this.Host = host;
             this.Port = port;
             this.Username = username;
@@ -129,6 +128,7 @@ namespace MailAttachmentDownloader.BaseTools
             this.SmtpEnabled = smtpEnabled;
             SettingsManager = settingsManager;
             this.useExchangeImpersonation = useExchangeImpersonation;
+            this.exchangeOnPremOnly = exchangeOnPremOnly;
         }
 
         public bool exchangeOnPremOnly;
